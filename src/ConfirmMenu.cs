@@ -1,0 +1,56 @@
+using UnityEngine;
+using UnityEngine.UI;
+using I2.Loc;
+
+public class ConfirmMenu : BaseMenu {
+    public Text levelLabel;
+    public string suffix = string.Empty;
+
+    RectTransform rt;
+
+    string levelName = string.Empty;
+
+    protected override void Start()
+    {
+        base.Start();
+        rt = GetComponent<RectTransform>();
+    }
+    public override void Show()
+    {
+        base.Show();
+        // rt is set in Start, so Show needs Start to have run.
+        ScaleAnimation(true);
+    }
+
+    public override void Hide()
+    {
+        base.Hide();
+        ScaleAnimation(false);
+    }
+
+    private void ScaleAnimation(bool show)
+    {
+        if(show)
+        {
+            // Scale starts at zero so the panel grows over the same time as the fade.
+            rt.localScale = Vector3.zero;
+            LeanTween.scale(rt, Vector3.one, fadeSpeed).setIgnoreTimeScale(true);
+        }
+        else
+        {
+            LeanTween.scale(rt, Vector3.zero, fadeSpeed).setIgnoreTimeScale(true);
+        }
+    }
+
+    public void SetLevelName(string name)
+    {
+        if (suffix != string.Empty)
+        {
+            // The translation replaces the stored suffix.
+            suffix = LocalizationManager.GetTranslation(suffix);
+        }
+        // Label reads as the name, the suffix, then a question mark.
+        levelLabel.text = name + suffix + "?";
+        levelName = name;
+    }
+}

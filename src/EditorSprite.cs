@@ -1,0 +1,9 @@
+using UnityEngine;
+public class EditorSprite : MonoBehaviour
+{
+    public Sprite editorSprite;
+    void Start()
+    {
+
+    }
+}

@@ -1,0 +1,74 @@
+using UnityEngine;
+using System.IO;
+using UnityEngine.UI;
+
+public class FTPController : MonoBehaviour
+{
+    public InputField fileName;
+    public InputField score;
+    private WorkFTP w;
+    private  string fileExtention = ".txt";
+
+
+
+
+    // Use this for initialization
+    void Start()
+    {
+        w = this.GetComponent<WorkFTP>();
+
+    }
+
+    public void UploadFileButton()
+    {
+        if (!DatabaseController.Instance.ExistFile(fileName.text))
+        {
+            DatabaseController.Instance.UploadLevel(fileName.text,GetFileExtension());
+            w.UploadFile(fileName.text+GetFileExtension());
+        }
+        else
+        {
+            Debug.Log("Файл был обновлен!!!!!!");
+            DatabaseController.Instance.UploadLevel(fileName.text, GetFileExtension());
+            w.UploadFile(fileName.text+GetFileExtension());
+        }
+    }
+    public void LoadFileButton()
+    {
+        w.LoadFile(DatabaseController.Instance.GetLevelPath(fileName.text));
+        
+    }
+
+    public void ShowLocalFileButton()
+    {
+        DirectoryInfo dir = new DirectoryInfo(w.GetLocalPathDirectory());
+        FileInfo[] info = dir.GetFiles();
+
+        foreach (FileInfo f in info)
+        {
+            string str = Path.GetFileNameWithoutExtension(f.Name);
+            string fullStr =f.FullName;
+            
+            Debug.Log("Level Name = "+ str);
+        }
+
+    }
+    public void ShowServerFileButton()
+    {
+        DatabaseController.Instance.ShowLevels();
+       
+    }
+
+    public string GetFileExtension()
+    {
+
+        return fileExtention;
+    }
+    public void SetScoreButton()
+    {
+        DatabaseController.Instance.SetScoreLevel(2, int.Parse(score.text));
+        Debug.Log("OK");
+    }
+
+
+}

@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+[System.Serializable]
+public class ObjectData {
+
+    public List<ObjectIDs> identifiersList = new List<ObjectIDs>();
+
+    public ObjectData(ObjectIDs parameters)
+    {
+        identifiersList.Add(parameters);
+    }
+}

@@ -16,7 +16,7 @@ public class CharacterInput : MonoBehaviour {
 
 	ControlButton jumpButton;
 	ControlButton attackButton;
-	TouchJoystick moveJoystick;
+	Joystick moveJoystick;
 
 	// Use this for initialization
 	void Start () {
@@ -95,7 +95,7 @@ public class CharacterInput : MonoBehaviour {
 		character.Perform (actions);
 	}
 
-	public void SetMobileInputEnabled(TouchJoystick _moveJoystick, ControlButton _jumpButton, ControlButton _attackButton){
+	public void SetMobileInputEnabled(Joystick _moveJoystick, ControlButton _jumpButton, ControlButton _attackButton){
 		moveJoystick = _moveJoystick;
 		jumpButton = _jumpButton;
 		attackButton = _attackButton;

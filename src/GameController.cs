@@ -41,7 +41,7 @@ public class GameController : MonoBehaviour
     public GameObject editorButtonEnd;
     public ControlButton jumpButton;
     public ControlButton attackButton;
-    public TouchJoystick moveJoystick;
+    public Joystick moveJoystick;
 
     const string MY_INTERSTISIALS_ANDROID_UNIT_ID = "ca-app-pub-XXXXXXXXXXXXXXXX/ANDROID_UNIT_ID";
     const string MY_INTERSTISIALS_IOS_UNIT_ID = "ca-app-pub-XXXXXXXXXXXXXXXX/IOS_UNIT_ID";

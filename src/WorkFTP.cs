@@ -126,7 +126,7 @@ public class WorkFTP : MonoBehaviour
         ftpClient.Connect();
         ftpClient.UploadDataType = FluentFTP.FtpDataType.Binary;
 
-        ftpClient.UploadFile(localPathFolder + fileNameUploadFile, "/" + fileNameSaveFile, FluentFTP.FtpExists.Overwrite, false, FluentFTP.FtpVerify.Retry);
+        ftpClient.UploadFile(localPathFolder + fileNameUploadFile, "/" + fileNameSaveFile, FluentFTP.FtpRemoteExists.Overwrite, false, FluentFTP.FtpVerify.Retry);
         ftpClient.Disconnect();
     }
 

@@ -59,7 +59,7 @@ public class Character : MonoBehaviour
         startHealth = health;
     }
 
-    void FixedUpdate()
+    void Update()
     {
         Bounds bounds = box.bounds;
         isGrounded = false;

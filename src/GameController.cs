@@ -458,6 +458,7 @@ public class GameController : MonoBehaviour
 	void OnDestroy ()
 	{
 		LevelLoader.OnLevelObjectsLoaded -= GameInit;
+		GoogleMobileAd.OnInterstitialOpened -= OnInterstisialsOpen;
 	}
 
 }

@@ -3,25 +3,14 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-public enum GADBannerSize { BANNER, SMART_BANNER, MEDIUM_RECTANGLE, FULL_BANNER, LEADERBOARD }
+public enum GADBannerSize { BANNER }
 
 public class GoogleMobileAdBanner
 {
     public int id;
-    public TextAnchor anchor;
-    public GADBannerSize size;
-    public bool IsShown { get; private set; }
-
-    public GoogleMobileAdBanner(int id, TextAnchor anchor, GADBannerSize size)
-    {
-        this.id = id;
-        this.anchor = anchor;
-        this.size = size;
-    }
 
     public void Show()
     {
-        IsShown = true;
     }
 }
 
@@ -29,15 +18,13 @@ public static class GoogleMobileAd
 {
     private static List<string> testDevices = new List<string>();
     private static Dictionary<int, GoogleMobileAdBanner> banners = new Dictionary<int, GoogleMobileAdBanner>();
-    private static int nextBannerID;
 
     public static event Action OnInterstitialOpened;
 
     public static bool IsInited { get; private set; }
     public static bool IsInterstitialReady { get; private set; }
-    public static List<string> TestDevices { get { return testDevices; } }
-    public static string[] InterstitialUnitIDs { get; private set; }
-    public static string[] BannerUnitIDs { get; private set; }
+    private static string[] interstitialUnitIDs;
+    private static string[] bannerUnitIDs;
 
     public static void Init()
     {
@@ -46,20 +33,17 @@ public static class GoogleMobileAd
 
     public static void AddTestDevice(string deviceID)
     {
-        if (!testDevices.Contains(deviceID))
-        {
-            testDevices.Add(deviceID);
-        }
+        testDevices.Add(deviceID);
     }
 
     public static void SetInterstisialsUnitID(string androidUnitID, string iosUnitID, string wp8UnitID)
     {
-        InterstitialUnitIDs = new string[] { androidUnitID, iosUnitID, wp8UnitID };
+        interstitialUnitIDs = new string[] { androidUnitID, iosUnitID, wp8UnitID };
     }
 
     public static void SetBannersUnitID(string androidUnitID, string iosUnitID, string wp8UnitID)
     {
-        BannerUnitIDs = new string[] { androidUnitID, iosUnitID, wp8UnitID };
+        bannerUnitIDs = new string[] { androidUnitID, iosUnitID, wp8UnitID };
     }
 
     public static void LoadInterstitialAd()
@@ -78,7 +62,11 @@ public static class GoogleMobileAd
 
     public static GoogleMobileAdBanner CreateAdBanner(TextAnchor anchor, GADBannerSize size)
     {
-        GoogleMobileAdBanner banner = new GoogleMobileAdBanner(nextBannerID++, anchor, size);
+        GoogleMobileAdBanner banner = new GoogleMobileAdBanner();
+        while (banners.ContainsKey(banner.id))
+        {
+            banner.id++;
+        }
         banners[banner.id] = banner;
         return banner;
     }

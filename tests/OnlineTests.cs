@@ -9,7 +9,7 @@ public class OnlineTests
     public const string FtpRoot = "/var/tmp/levels-ftp/";
     const string Uploaded = FtpRoot + "1_online_level.txt";
 
-    public static void EmptyTables()
+    internal static void EmptyTables()
     {
         using (MySqlConnection connection = new MySqlConnection("server=db.example;user=YOUR_DB_USER;database=le_base;password=YOUR_DB_PASSWORD"))
         {

@@ -17,10 +17,8 @@ namespace UnityEngine
         public static float unscaledDeltaTime = 0.02f;
         public static float fixedDeltaTime = 0.02f;
         internal static double scaledTime;
-        internal static double unscaled;
 
         public static float time { get { return (float)scaledTime; } }
-        public static float unscaledTime { get { return (float)unscaled; } }
     }
 
     public class YieldInstruction
@@ -71,7 +69,6 @@ namespace UnityEngine
             frameCount++;
             Time.deltaTime = Time.unscaledDeltaTime * Time.timeScale;
             Time.scaledTime += Time.deltaTime;
-            Time.unscaled += Time.unscaledDeltaTime;
             RunStarts();
             if (Time.timeScale > 0)
             {

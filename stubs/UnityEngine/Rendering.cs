@@ -46,7 +46,6 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float orthographicSize = 5f;
-        public bool orthographic = true;
 
         public static Camera main
         {
@@ -88,11 +87,6 @@ namespace UnityEngine
             trueBools.Remove(name);
             if (value)
                 trueBools.Add(name);
-        }
-
-        public bool GetBool(string name)
-        {
-            return trueBools.Contains(name);
         }
     }
 

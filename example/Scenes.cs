@@ -286,7 +286,10 @@ public static class Scenes
         localLevels.mainMenu = mainMenu;
         localLevels.levelTabsRoot = UI("LevelTabs", localLevels.transform).transform;
         GameObject levelTab = UI("LevelTab", prefabRoot);
-        levelTab.AddComponent<LocalLevelTab>().levelNameText = levelTab.AddComponent<Text>();
+        LocalLevelTab tab = levelTab.AddComponent<LocalLevelTab>();
+        tab.levelNameText = levelTab.AddComponent<Text>();
+        levelTab.AddComponent<Button>().onClick.AddListener(tab.OpenLevelButton);
+        Btn("DeleteLevel", levelTab.transform, tab.DeleteLevelButton, "X");
         localLevels.levelTabPrefab = levelTab;
         localLevels.prevButton = Btn("PrevLevels", localLevels.transform, localLevels.PrevLevelsButton, "<").gameObject;
         localLevels.nextButton = Btn("NextLevels", localLevels.transform, localLevels.NextLevelsButton, ">").gameObject;
@@ -300,10 +303,14 @@ public static class Scenes
         ft.descriptionText = Label("FriendDescription", friendTab.transform);
         friends.friendTabPrefab = friendTab;
         friends.eventSystem = eventSystem;
+        Btn("FriendsBackButton", friends.transform, friends.Hide, "Back").onClick.AddListener(mainMenu.Show);
 
         ConfirmMenu confirm = Panel<ConfirmMenu>("ConfirmMenu", canvas);
         confirm.levelLabel = Label("ConfirmLabel", confirm.transform);
         confirm.suffix = "CONFIRM_SUFFIX";
+        confirm.localLevelsMenu = localLevels;
+        Btn("ConfirmOK", confirm.transform, confirm.ConfirmButton, "Delete");
+        Btn("ConfirmCancel", confirm.transform, confirm.Hide, "Cancel");
 
         Obj("UIWindowManager").AddComponent<UIWindowManager>();
         Panel<UIWindow>("Window", canvas, 1).escapeKeyAction = UIWindow.EscapeKeyAction.Toggle;

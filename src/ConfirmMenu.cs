@@ -1,9 +1,11 @@
 using UnityEngine;
 using UnityEngine.UI;
 using I2.Loc;
+using System.IO;
 
 public class ConfirmMenu : BaseMenu {
     public Text levelLabel;
+    public LocalLevelsMenu localLevelsMenu;
     public string suffix = string.Empty;
 
     RectTransform rt;
@@ -52,5 +54,12 @@ public class ConfirmMenu : BaseMenu {
         // Label reads as the name, the suffix, then a question mark.
         levelLabel.text = name + suffix + "?";
         levelName = name;
+    }
+
+    public void ConfirmButton()
+    {
+        File.Delete(LevelEditor.levelsDirectory + levelName + ".txt");
+        Hide();
+        localLevelsMenu.RefreshTableAfterRemoveItem();
     }
 }

@@ -13,4 +13,17 @@ public class LocalLevelTab : MonoBehaviour {
         levelPath = path;
         levelNameText.text = name;
     }
+
+    public void OpenLevelButton()
+    {
+        PlayerPrefs.SetString("level_name", levelName);
+        FindObjectOfType<LoadingMenu>().ShowAndLoad("LevelEditor");
+    }
+
+    public void DeleteLevelButton()
+    {
+        ConfirmMenu confirmMenu = FindObjectOfType<ConfirmMenu>();
+        confirmMenu.SetLevelName(levelName);
+        confirmMenu.Show();
+    }
 }

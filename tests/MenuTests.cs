@@ -14,12 +14,12 @@ public class MenuTests
         return string.Join(",", output.Split('\n').Where(line => line.StartsWith(name + " ")).Select(line => line.Split('"')[1]));
     }
 
-    // Level files level1..levelN, level N the newest.
+    // Level files level1..levelN, level N the newest, level i with ground at cell (i, 2).
     static void SaveLevels(int count)
     {
         for (int i = 1; i <= count; i++)
         {
-            Driver.SaveLevel("level" + i);
+            Driver.SaveLevel("level" + i, (i, 2, 0, 0, 0));
             File.SetLastWriteTime(Path.Combine(Driver.Data, "level" + i + ".txt"), new DateTime(2024, 1, i));
         }
     }
@@ -29,13 +29,16 @@ public class MenuTests
     {
         Driver.Start();
         SaveLevels(10);
-        string first = Driver.Run("frames 1", "click LocalLevelsButton", "dump LevelTab(Clone)", "dump PrevLevels");
+        string first = Driver.Run("frames 1", "click LocalLevelsButton", "frames 12", "dump LevelTab(Clone)", "dump PrevLevels");
         Assert.Equal("level10,level9,level8,level7,level6,level5,level4", Texts(first, "LevelTab(Clone)"));
         Assert.DoesNotContain("PrevLevels ", first);
         string second = Driver.Run("click NextLevels", "dump LevelTab(Clone)", "dump PageLabel", "dump NextLevels", "click PrevLevels", "dump PageLabel");
         Assert.Equal("level3,level2,level1", Texts(second, "LevelTab(Clone)"));
         Assert.Equal("2,1", Texts(second, "PageLabel"));
         Assert.DoesNotContain("NextLevels ", second);
+        string opened = Driver.Run("click NextLevels", "click LevelTab(Clone) 1", "frames 5", "dump LevelEditor", "dump Ground(Clone)");
+        Assert.Contains("LevelEditor ", opened);
+        Assert.Equal("Ground(Clone) tag=Untagged pos=(2,2,0)", opened.Split('\n').Single(line => line.StartsWith("Ground(Clone) ")));
     }
 
     [Fact]
@@ -43,7 +46,7 @@ public class MenuTests
     {
         Driver.Start();
         SaveLevels(14);
-        string output = Driver.Run("frames 1", "click LocalLevelsButton", "call LocalLevelsMenu PrevLevelsButton", "dump PageLabel",
+        string output = Driver.Run("frames 1", "click LocalLevelsButton", "frames 12", "call LocalLevelsMenu PrevLevelsButton", "dump PageLabel",
             "click NextLevels", "call LocalLevelsMenu NextLevelsButton", "dump PageLabel", "dump NextLevels", "dump LevelTab(Clone)");
         Assert.Equal("1,2", Texts(output, "PageLabel"));
         Assert.DoesNotContain("NextLevels ", output);
@@ -60,6 +63,9 @@ public class MenuTests
         string online = Driver.Run("online", "click FriendsButton", "dump FriendName", "dump FriendDescription");
         Assert.Equal("Ann,Boris,Chloe", Texts(online, "FriendName"));
         Assert.Contains("text=\"Builds ice castles\"", online);
+        string back = Driver.Run("frames 12", "click FriendsBackButton", "frames 12", "dump MainMenu", "dump FriendsMenu");
+        Assert.Contains("MainMenu tag=Untagged pos=(0,0,0) alpha=1", back);
+        Assert.Contains("FriendsMenu tag=Untagged pos=(0,0,0) alpha=0", back);
     }
 
     [Fact]
@@ -75,12 +81,23 @@ public class MenuTests
     }
 
     [Fact]
-    public void M3_ConfirmDialogLabel()
+    public void M3_DeleteALevelFromItsTabThroughTheConfirmDialog()
     {
         Driver.Start();
-        string output = Driver.Run("frames 1", "call ConfirmMenu SetLevelName castle", "dump ConfirmLabel",
-            "call ConfirmMenu SetLevelName forest", "dump ConfirmLabel");
-        Assert.Equal("castle - delete?,forest - delete?", Texts(output, "ConfirmLabel"));
+        SaveLevels(8);
+        string cancelled = Driver.Run("frames 1", "click LocalLevelsButton", "frames 12", "click DeleteLevel 0", "frames 12",
+            "dump ConfirmLabel", "click ConfirmCancel", "frames 12", "dump ConfirmMenu");
+        Assert.Contains("text=\"level8 - delete?\"", cancelled);
+        Assert.Contains("ConfirmMenu tag=Untagged pos=(0,0,0) alpha=0", cancelled);
+        Assert.True(File.Exists(Path.Combine(Driver.Data, "level8.txt")));
+        string deleted = Driver.Run("click DeleteLevel 1", "frames 12", "dump ConfirmLabel", "click ConfirmOK", "frames 12",
+            "dump ConfirmMenu", "dump LevelTab(Clone)", "dump PageLabel", "dump NextLevels");
+        Assert.Contains("text=\"level7 - delete?\"", deleted);
+        Assert.Contains("ConfirmMenu tag=Untagged pos=(0,0,0) alpha=0", deleted);
+        Assert.False(File.Exists(Path.Combine(Driver.Data, "level7.txt")));
+        Assert.Equal("level8,level6,level5,level4,level3,level2,level1", Texts(deleted, "LevelTab(Clone)"));
+        Assert.Equal("1", Texts(deleted, "PageLabel"));
+        Assert.DoesNotContain("NextLevels ", deleted);
     }
 
     [Fact]

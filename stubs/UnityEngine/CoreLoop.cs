@@ -367,8 +367,11 @@ namespace UnityEngine
             UnityEvent e = value as UnityEvent;
             if (e != null)
             {
+                // A listener that targets a component of the copied hierarchy is pointed at the copy's component.
                 UnityEvent copy = (UnityEvent)Activator.CreateInstance(e.GetType());
-                copy.listeners.AddRange(e.listeners);
+                foreach (UnityAction call in e.listeners)
+                    copy.listeners.Add(call.Target is Object && map.TryGetValue((Object)call.Target, out Object target)
+                        ? (UnityAction)Delegate.CreateDelegate(typeof(UnityAction), target, call.Method) : call);
                 return copy;
             }
             Array array = value as Array;

@@ -280,6 +280,8 @@ public static class Scenes
         Btn("PlayButton", mainMenu.transform, () => loading.ShowAndLoad("Game"), "Play");
         Btn("LocalLevelsButton", mainMenu.transform, () => { mainMenu.Hide(); localLevels.Show(); }, "My levels");
         Btn("FriendsButton", mainMenu.transform, () => { mainMenu.Hide(); friends.Show(); }, "Friends");
+        OnlineLevelsMenu onlineLevels = Panel<OnlineLevelsMenu>("OnlineLevelsMenu", canvas);
+        Btn("OnlineLevelsButton", mainMenu.transform, () => { mainMenu.Hide(); onlineLevels.Show(); }, "Online levels");
 
         PrefabRoot();
 
@@ -295,6 +297,20 @@ public static class Scenes
         localLevels.nextButton = Btn("NextLevels", localLevels.transform, localLevels.NextLevelsButton, ">").gameObject;
         Btn("BackButton", localLevels.transform, localLevels.BackButtonEvent, "Back");
         localLevels.pageLabel = Label("PageLabel", localLevels.transform, "1");
+
+        onlineLevels.mainMenu = mainMenu;
+        onlineLevels.levelTabsRoot = UI("OnlineLevelTabs", onlineLevels.transform).transform;
+        GameObject onlineTab = UI("OnlineLevelTab", prefabRoot);
+        OnlineLevelTab ot = onlineTab.AddComponent<OnlineLevelTab>();
+        ot.levelNameText = Label("OnlineLevelName", onlineTab.transform);
+        ot.authorText = Label("OnlineLevelAuthor", onlineTab.transform);
+        ot.ratingText = Label("OnlineLevelRating", onlineTab.transform);
+        onlineTab.AddComponent<Button>().onClick.AddListener(ot.PlayLevelButton);
+        onlineLevels.levelTabPrefab = onlineTab;
+        onlineLevels.prevButton = Btn("OnlinePrevLevels", onlineLevels.transform, onlineLevels.PrevLevelsButton, "<").gameObject;
+        onlineLevels.nextButton = Btn("OnlineNextLevels", onlineLevels.transform, onlineLevels.NextLevelsButton, ">").gameObject;
+        Btn("OnlineBackButton", onlineLevels.transform, onlineLevels.BackButtonEvent, "Back");
+        onlineLevels.pageLabel = Label("OnlinePageLabel", onlineLevels.transform, "1");
 
         friends.contentRoot = UI("FriendsContent", friends.transform).transform;
         GameObject friendTab = UI("FriendTab", prefabRoot);

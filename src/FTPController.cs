@@ -66,7 +66,7 @@ public class FTPController : MonoBehaviour
     }
     public void SetScoreButton()
     {
-        DatabaseController.Instance.SetScoreLevel(2, int.Parse(score.text));
+        DatabaseController.Instance.SetScoreLevel(PlayerPrefs.GetInt("level_id", 0), int.Parse(score.text));
         Debug.Log("OK");
     }
 

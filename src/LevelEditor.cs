@@ -599,6 +599,7 @@ public class LevelEditor : MonoBehaviour
 			formatter.Serialize (stream, levelData);
             }
             PlayerPrefs.SetString("level_name", levelName);
+            PlayerPrefs.SetInt("local_game", 1);
         if (!preparePlay && !prepareUpload)
 			ShowNotification (I2.Loc.LocalizationManager.GetTranslation ("SAVED"));
 	}

@@ -140,7 +140,7 @@ public class EditorTests
     [Fact]
     public void E8_PlayFromEditor()
     {
-        string output = Editor("click PlayButton", "type LevelNameInput run", "click SaveConfirm", "frames 1", "dump GameController", "dump Player(Clone)");
+        string output = Editor("pref local_game 0", "click PlayButton", "type LevelNameInput run", "click SaveConfirm", "frames 1", "dump GameController", "dump Player(Clone)");
         Assert.Contains("GameController ", output);
         Assert.Contains("Player(Clone) tag=Player", output);
         Assert.Equal("run", PlayerPrefs.GetString("level_name"));

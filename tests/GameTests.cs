@@ -35,15 +35,21 @@ public class GameTests
         return float.Parse(line.Split("pos=(")[1].Split(',')[axis], CultureInfo.InvariantCulture);
     }
 
-    // A creator uploads "level" from the Menu scene; the prefs then name it as the online game (id 1).
+    // A creator uploads "level" (id 1) from the Menu scene and its local file is gone; then another player logs in.
     static void Publish(params (int, int, int, int, int)[] objects)
     {
         OnlineTests.EmptyTables();
         Driver.Start();
         Level(objects);
         Driver.Run("frames 1", "call Online RegistrationNewUser creator password", "type FileName level", "click Upload",
-            "pref local_game 0", "pref level_path 1_level.txt", "pref level_id 1");
+            "call Online RegistrationNewUser player password");
         File.Delete(Path.Combine(Driver.Data, "level.txt"));
+    }
+
+    // From the Menu scene: the online levels menu, the first shared level's tab, the Game scene, then the lines.
+    static string PlayOnline(params string[] lines)
+    {
+        return Driver.Run(new[] { "frames 1", "click OnlineLevelsButton", "frames 12", "click OnlineLevelTab(Clone)", "frames 5" }.Concat(lines).ToArray());
     }
 
     [Fact]
@@ -206,12 +212,11 @@ public class GameTests
     public void G12_RatingAnOnlineLevelIsStoredAndRestored()
     {
         Publish(Player, At(3, Items, Door));
-        Driver.Run("call Online RegistrationNewUser rater password");
-        Play("frames 60", "click Rate4", "click EndExitToMenu");
-        Assert.Equal("4\n", Driver.Run("frames 1", "call Online GetScoreLevel 1"));
-        Play("frames 60");
-        Assert.Equal("StarFilled", GameObject.Find("Rate4").GetComponent<Image>().sprite.name);
-        Assert.Equal("StarEmpty", GameObject.Find("Rate5").GetComponent<Image>().sprite.name);
+        PlayOnline("frames 60", "click Rate4", "click EndExitToMenu");
+        Assert.Equal("4\nOK\n3\n", Driver.Run("frames 1", "call Online GetScoreLevel 1", "type Score 3", "click SetScore", "call Online GetScoreLevel 1"));
+        PlayOnline("frames 60");
+        Assert.Equal("StarFilled", GameObject.Find("Rate3").GetComponent<Image>().sprite.name);
+        Assert.Equal("StarEmpty", GameObject.Find("Rate4").GetComponent<Image>().sprite.name);
         File.Delete(OnlineTests.FtpRoot + "1_level.txt");
     }
 
@@ -219,7 +224,7 @@ public class GameTests
     public void G13_AnOnlineLevelLoadsFromTheFtpServer()
     {
         Publish(Player, At(5, Items, Door));
-        string output = Play("dump");
+        string output = PlayOnline("dump");
         Assert.Contains("1_level.txt\n", output);
         Assert.Contains("Door(Clone) tag=Finish pos=(5,1.5,0)", output);
         Assert.DoesNotContain("PauseExitToEditor", output);

@@ -9,7 +9,7 @@ using Xunit;
 public class MenuTests
 {
     // The texts of the dumped objects named name, in order.
-    static string Texts(string output, string name)
+    internal static string Texts(string output, string name)
     {
         return string.Join(",", output.Split('\n').Where(line => line.StartsWith(name + " ")).Select(line => line.Split('"')[1]));
     }

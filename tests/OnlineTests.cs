@@ -79,6 +79,20 @@ public class OnlineTests
     }
 
     [Fact]
+    public void O6_OnlineLevelsMenuPagesSharedLevelsWithNameAuthorAndRating()
+    {
+        string output = Menu(Enumerable.Range(1, 8).Select(i => "call Online UploadLevel level" + i + " .txt").Concat(new[] {
+            "call Online RegistrationNewUser bob secret", "call Online SetScoreLevel 8 4", "click OnlineLevelsButton", "frames 12",
+            "dump OnlineLevelName", "dump OnlineLevelAuthor", "dump OnlineLevelRating", "dump OnlinePrevLevels", "click OnlineNextLevels",
+            "dump OnlineLevelName", "dump OnlinePageLabel", "dump OnlineNextLevels", "click OnlinePrevLevels", "dump OnlinePageLabel" }).ToArray());
+        Assert.Equal("level8,level1,level2,level3,level4,level5,level6,level7,2,1", MenuTests.Texts(output, "OnlineLevelName") + "," + MenuTests.Texts(output, "OnlinePageLabel"));
+        Assert.Equal("alice,alice,alice,alice,alice,alice,alice", MenuTests.Texts(output, "OnlineLevelAuthor"));
+        Assert.StartsWith("4,0,", MenuTests.Texts(output, "OnlineLevelRating"));
+        Assert.DoesNotContain("OnlinePrevLevels ", output);
+        Assert.DoesNotContain("OnlineNextLevels ", output);
+    }
+
+    [Fact]
     public void O1_RegisteringAnExistingUserAndLoggingInWithAWrongPasswordAreRefused()
     {
         string output = Menu("call Online RegistrationNewUser alice other", "call Online GetUserID", "call Online Login alice other",

@@ -57,10 +57,14 @@ public static class Commands
                 Pointer(Find(a[1], 0), a[2], new Vector2(F(a[3]), F(a[4])));
                 break;
             case "click":
-                Find(a[1], a.Length > 2 ? int.Parse(a[2]) : 0).GetComponent<Button>().onClick.Invoke();
+                GameObject clicked = Find(a[1], a.Length > 2 ? int.Parse(a[2]) : 0);
+                if (Reachable(clicked))
+                    clicked.GetComponent<Button>().onClick.Invoke();
                 break;
             case "type":
-                Find(a[1], 0).GetComponent<InputField>().text = Rest(line, 2);
+                GameObject typed = Find(a[1], 0);
+                if (Reachable(typed))
+                    typed.GetComponent<InputField>().text = Rest(line, 2);
                 break;
             case "call":
                 Call(Find(a[1], 0), a[2], a.Skip(3).ToArray());
@@ -138,6 +142,21 @@ public static class Commands
         if (index >= found.Length)
             throw new ArgumentException("no active object " + name + (index > 0 ? " [" + index + "]" : string.Empty));
         return found[index];
+    }
+
+    // A player reaches an object only when no CanvasGroup on it or above it has raycasts off (hidden or still fading in).
+    static bool Reachable(GameObject go)
+    {
+        for (Transform t = go.transform; t != null; t = t.parent)
+        {
+            CanvasGroup group = t.GetComponent<CanvasGroup>();
+            if (group && !group.blocksRaycasts)
+            {
+                Console.WriteLine(go.name + " can't be reached now");
+                return false;
+            }
+        }
+        return true;
     }
 
     static void Pointer(GameObject go, string kind, Vector2 position)

@@ -1,4 +1,5 @@
-// Stand-in for the mobile ad service plugin (not the plugin): keeps its settings, readies and "shows" ads, displays nothing.
+// Stand-in for the mobile ad service plugin (not the plugin): keeps its settings, readies and "shows" ads, displays nothing
+// but a line for each banner shown or removed and each interstitial shown.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -11,6 +12,7 @@ public class GoogleMobileAdBanner
 
     public void Show()
     {
+        Debug.Log("Ad banner " + id + " shown");
     }
 }
 
@@ -54,6 +56,7 @@ public static class GoogleMobileAd
     public static void ShowInterstitialAd()
     {
         IsInterstitialReady = false;
+        Debug.Log("Ad interstitial shown");
         if (OnInterstitialOpened != null)
         {
             OnInterstitialOpened();
@@ -79,6 +82,9 @@ public static class GoogleMobileAd
 
     public static void DestroyBanner(int id)
     {
-        banners.Remove(id);
+        if (banners.Remove(id))
+        {
+            Debug.Log("Ad banner " + id + " removed");
+        }
     }
 }

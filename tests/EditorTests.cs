@@ -59,7 +59,7 @@ public class EditorTests
     {
         string drawn = Editor("click CategoryButton(Clone) 2", "click ObjectButton(Clone) 2", "touch " + Cell(5, 2),
             "touch " + Cell(5, 3), "click CategoryButton(Clone) 1", "click ObjectButton(Clone) 0", "dump Player(Clone)",
-            "click SaveButton", "type LevelNameInput doors", "click SaveConfirm");
+            "click SaveButton", "frames 12", "type LevelNameInput doors", "click SaveConfirm");
         Assert.Equal(1, Count(drawn, "Player(Clone) tag=Player pos=(2,1,0)"));
         string reopened = Driver.Run("scene LevelEditor", "frames 1", "dump Door(Clone)", "dump Player(Clone)");
         Assert.Equal("Door(Clone) tag=Finish pos=(5,3.5,0)", reopened.Split('\n').Single(line => line.StartsWith("Door(Clone) ")));
@@ -67,12 +67,13 @@ public class EditorTests
     }
 
     [Fact]
-    public void E3_EraseByClick()
+    public void E3_EraseByClickAndByTouch()
     {
-        string output = Editor("click EraseTool", "mouse " + Cell(5, 0) + " 0", "dump Ground(Clone)", "click DrawTool",
+        string output = Editor("click EraseTool", "mouse " + Cell(5, 0) + " 0", "frames 1", "touch " + Cell(6, 0), "dump Ground(Clone)", "click DrawTool",
             "click CategoryButton(Clone) 0", "click ObjectButton(Clone) 1", "touch " + Cell(5, 0), "dump WoodenBox(Clone)");
-        Assert.Equal(11, Count(output, "Ground(Clone) "));
+        Assert.Equal(10, Count(output, "Ground(Clone) "));
         Assert.DoesNotContain("Ground(Clone) tag=Untagged pos=(5,0,0)", output);
+        Assert.DoesNotContain("Ground(Clone) tag=Untagged pos=(6,0,0)", output);
         Assert.Contains("WoodenBox(Clone) tag=Untagged pos=(5,0,0)", output);
     }
 
@@ -115,7 +116,7 @@ public class EditorTests
     [Fact]
     public void E7_SaveWithNameDropsInvalidCharacters()
     {
-        string output = Editor("click SaveButton", "type LevelNameInput my/level", "click SaveConfirm", "dump NotificationText");
+        string output = Editor("click SaveButton", "frames 12", "type LevelNameInput my/level", "click SaveConfirm", "dump NotificationText");
         Assert.Contains("text=\"Level saved\"", output);
         string file = Path.Combine(Driver.Data, "mylevel.txt");
         File.Delete(file);
@@ -128,7 +129,7 @@ public class EditorTests
     {
         Driver.Start();
         Driver.SaveLevel("taken");
-        string output = Driver.Run("frames 1", "click EditorButton", "frames 5", "click SaveButton", "type LevelNameInput /",
+        string output = Driver.Run("frames 1", "click EditorButton", "frames 5", "click SaveButton", "frames 12", "type LevelNameInput /",
             "click SaveConfirm", "dump NotificationText", "type LevelNameInput taken", "click SaveConfirm", "dump NotificationText",
             "click SaveCancel", "click EraseTool", "mouse " + Cell(2, 1) + " 0", "click SaveButton", "dump NotificationText");
         Assert.Contains("text=\"Enter a level name\"", output);
@@ -140,7 +141,7 @@ public class EditorTests
     [Fact]
     public void E8_PlayFromEditor()
     {
-        string output = Editor("pref local_game 0", "click PlayButton", "type LevelNameInput run", "click SaveConfirm", "frames 1", "dump GameController", "dump Player(Clone)");
+        string output = Editor("pref local_game 0", "click PlayButton", "frames 12", "type LevelNameInput run", "click SaveConfirm", "frames 1", "dump GameController", "dump Player(Clone)");
         Assert.Contains("GameController ", output);
         Assert.Contains("Player(Clone) tag=Player", output);
         Assert.Equal("run", PlayerPrefs.GetString("level_name"));
@@ -151,7 +152,7 @@ public class EditorTests
     public void E9_ExitCancelsOrSavesAndLeaves()
     {
         string output = Editor("click ExitButton", "frames 12", "dump ExitPanel", "click ExitCancel", "frames 12", "dump ExitPanel",
-            "click ExitButton", "click ExitConfirm", "type LevelNameInput home", "click SaveConfirm", "frames 1", "dump MainMenu");
+            "click ExitButton", "frames 12", "click ExitConfirm", "frames 12", "type LevelNameInput home", "click SaveConfirm", "frames 1", "dump MainMenu");
         Assert.Contains("ExitPanel tag=Untagged pos=(0,0,0) alpha=1", output);
         Assert.Contains("ExitPanel tag=Untagged pos=(0,0,0) alpha=0", output);
         Assert.Contains("MainMenu tag=Untagged pos=(0,0,0) alpha=1", output);
@@ -165,10 +166,13 @@ public class EditorTests
         Driver.Start();
         // The ad service outlives the world: drop a banner an earlier test left.
         GoogleMobileAd.DestroyBanner(0);
-        UnityEngine.Random.InitState(1); // LevelEditor's Random.Range(0, 5) then gives 1: a banner
-        Driver.Run("frames 1", "click EditorButton", "frames 5");
-        Assert.NotNull(GoogleMobileAd.GetBanner(0));
-        Driver.Run("pref level_name ad", "click PlayButton", "frames 1");
-        Assert.Null(GoogleMobileAd.GetBanner(0));
+        string[] start = { "scene LevelEditor", "frames 1" };
+        string offline = Driver.Run(new[] { "pref no_ads 0", "offline" }.Concat(Enumerable.Repeat(start, 40).SelectMany(lines => lines)).ToArray());
+        Assert.DoesNotContain("Ad banner", offline);
+        string online = Driver.Run("online");
+        for (int i = 0; i < 100 && !online.Contains("Ad banner 0 shown"); i++)
+            online += Driver.Run(start);
+        Assert.Contains("Ad banner 0 shown", online);
+        Assert.Contains("Ad banner 0 removed", Driver.Run("pref level_name ad", "click PlayButton", "frames 1"));
     }
 }

@@ -189,11 +189,11 @@ public class GameTests
         string paused = Play("click PauseButton", "key D 10", "dump PauseMenu", "dump Player(Clone)");
         Assert.Contains("alpha=1", paused);
         Assert.Contains("pos=(2,1,0)", paused);
-        string player = Driver.Run("click PauseResume", "key D 10", "dump Player(Clone)", "click PauseButton", "click PauseRestart",
+        string player = Driver.Run("click PauseResume", "key D 10", "dump Player(Clone)", "click PauseButton", "frames 12", "click PauseRestart",
             "frames 1", "dump Player(Clone)", "key D 10", "dump Player(Clone)");
         Assert.Matches(@"pos=\(2\.6,1,0\)[\s\S]*pos=\(2,1,0\)[\s\S]*pos=\(2\.6,1,0\)", player);
-        Assert.Contains("MainMenu ", Driver.Run("click PauseExitToMenu", "frames 1", "dump MainMenu"));
-        Assert.Contains("LevelEditor ", Play("click PauseExitToEditor", "frames 1", "dump LevelEditor"));
+        Assert.Contains("MainMenu ", Driver.Run("click PauseButton", "frames 12", "click PauseExitToMenu", "frames 1", "dump MainMenu"));
+        Assert.Contains("LevelEditor ", Play("click PauseButton", "frames 12", "click PauseExitToEditor", "frames 1", "dump LevelEditor"));
     }
 
     [Fact]
@@ -201,7 +201,7 @@ public class GameTests
     {
         Driver.Start();
         Level(Player, At(4, Items, Door));
-        Play("click PauseButton", "click PauseExitToMenu");
+        Play("click PauseButton", "frames 12", "click PauseExitToMenu");
         UnityEngine.Random.InitState(1); // GameController's Random.Range(0, 2) gives 1: an interstitial is loaded
         Play("key D 30", "frames 70");
         Assert.False(GoogleMobileAd.IsInterstitialReady);
@@ -212,7 +212,7 @@ public class GameTests
     public void G12_RatingAnOnlineLevelIsStoredAndRestored()
     {
         Publish(Player, At(3, Items, Door));
-        PlayOnline("frames 60", "click Rate4", "click EndExitToMenu");
+        PlayOnline("frames 70", "click Rate4", "click EndExitToMenu");
         Assert.Equal("4\nOK\n3\n", Driver.Run("frames 1", "call Online GetScoreLevel 1", "type Score 3", "click SetScore", "call Online GetScoreLevel 1"));
         PlayOnline("frames 60");
         Assert.Equal("StarFilled", GameObject.Find("Rate3").GetComponent<Image>().sprite.name);

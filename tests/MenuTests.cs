@@ -60,12 +60,12 @@ public class MenuTests
         string offline = Driver.Run("frames 1", "offline", "click FriendsButton", "frames 12", "dump Notification", "dump FriendName");
         Assert.Contains("text=\"Check your internet connection\" alpha=1", offline);
         Assert.DoesNotContain("FriendName ", offline);
-        string online = Driver.Run("online", "click FriendsButton", "dump FriendName", "dump FriendDescription");
+        string online = Driver.Run("online", "click FriendsBackButton", "frames 12", "dump MainMenu", "dump FriendsMenu", "click FriendsButton",
+            "dump FriendName", "dump FriendDescription");
+        Assert.Contains("MainMenu tag=Untagged pos=(0,0,0) alpha=1", online);
+        Assert.Contains("FriendsMenu tag=Untagged pos=(0,0,0) alpha=0", online);
         Assert.Equal("Ann,Boris,Chloe", Texts(online, "FriendName"));
         Assert.Contains("text=\"Builds ice castles\"", online);
-        string back = Driver.Run("frames 12", "click FriendsBackButton", "frames 12", "dump MainMenu", "dump FriendsMenu");
-        Assert.Contains("MainMenu tag=Untagged pos=(0,0,0) alpha=1", back);
-        Assert.Contains("FriendsMenu tag=Untagged pos=(0,0,0) alpha=0", back);
     }
 
     [Fact]
@@ -75,7 +75,7 @@ public class MenuTests
         Application.systemLanguage = SystemLanguage.Russian; // the server holds no Friends_rus.txt
         string failed = Driver.Run("frames 1", "click FriendsButton", "dump FriendName");
         Application.systemLanguage = SystemLanguage.English;
-        string retried = Driver.Run("click FriendsButton", "dump FriendName");
+        string retried = Driver.Run("frames 12", "click FriendsBackButton", "frames 12", "click FriendsButton", "dump FriendName");
         Assert.Equal("", failed);
         Assert.Equal("Ann,Boris,Chloe", Texts(retried, "FriendName"));
     }

@@ -54,9 +54,14 @@ namespace UnityEngine
             else held.Remove(key);
         }
 
+        // As the engine does by default, one touch that begins also presses mouse button 0; it is released when the touch ends.
         public static void SetTouches(params Touch[] touches)
         {
             currentTouches = touches;
+            if (touches.Length == 1 && touches[0].phase == TouchPhase.Began)
+                held.Add(KeyCode.Mouse0);
+            else if (touches.Length == 0)
+                held.Remove(KeyCode.Mouse0);
         }
 
         internal static void EndFrame()

@@ -23,7 +23,8 @@ public class BaseMenu : MonoBehaviour {
  
 	public virtual void Hide()
 	{
-		// Input is cut before the fade starts.
+		// Input is cut before the fade starts; a show fade still running is cancelled, so it can't turn input back on.
+		LeanTween.cancel(gameObject);
 		menuCG.blocksRaycasts = false;
         LeanTween.alphaCanvas(menuCG, 0f, fadeSpeed).setIgnoreTimeScale(true);
     }

@@ -66,10 +66,11 @@ public class CharacterInput : MonoBehaviour {
 		if(isMobile){
 			if(attackButton.pressed){
 				// Cleared before the IsAttacking check, so a tap during an attack is dropped, not
-				// queued.
+				// queued; the other actions of the frame still go through.
 				attackButton.pressed = false;
 
 				if (character.IsAttacking) {
+					character.Perform (actions);
 					return;
 				}
 

@@ -46,13 +46,14 @@ public class ConfirmMenu : BaseMenu {
 
     public void SetLevelName(string name)
     {
+        string translatedSuffix = suffix;
         if (suffix != string.Empty)
         {
-            // The translation replaces the stored suffix.
-            suffix = LocalizationManager.GetTranslation(suffix);
+            // The stored suffix stays the term, so each call translates it afresh.
+            translatedSuffix = LocalizationManager.GetTranslation(suffix);
         }
         // Label reads as the name, the suffix, then a question mark.
-        levelLabel.text = name + suffix + "?";
+        levelLabel.text = name + translatedSuffix + "?";
         levelName = name;
     }
 

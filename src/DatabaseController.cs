@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Security.Cryptography;
 using UnityEngine;
 using UnityEngine.UI;
 using MySql.Data.MySqlClient;
@@ -51,43 +53,67 @@ public class DatabaseController : MonoBehaviour
     private float SQLExecuteReturnFloat(string sql, params MySqlParameter[] parameters)
     {
         OpenConnection();
-        MySqlCommand command = new MySqlCommand(sql, conn);
-        command.Parameters.AddRange(parameters);
-        float result = (float)command.ExecuteScalar();
-        CloseConnection();
-        return result;
+        try
+        {
+            MySqlCommand command = new MySqlCommand(sql, conn);
+            command.Parameters.AddRange(parameters);
+            float result = (float)command.ExecuteScalar();
+            return result;
+        }
+        finally
+        {
+            CloseConnection();
+        }
     }
 
     // выполняем sql запрос с возвращением числа
     private int SQLExecuteReturnInt(string sql, params MySqlParameter[] parameters)
     {
         OpenConnection();
-        MySqlCommand command = new MySqlCommand(sql, conn);
-        command.Parameters.AddRange(parameters);
-        int result = int.Parse(command.ExecuteScalar().ToString());
-        CloseConnection();
-        return result;
+        try
+        {
+            MySqlCommand command = new MySqlCommand(sql, conn);
+            command.Parameters.AddRange(parameters);
+            int result = int.Parse(command.ExecuteScalar().ToString());
+            return result;
+        }
+        finally
+        {
+            CloseConnection();
+        }
     }
 
     // выполняем sql запрос с возвращением строки
     private string SQLExecuteReturnString(string sql, params MySqlParameter[] parameters)
     {
         OpenConnection();
-        MySqlCommand command = new MySqlCommand(sql, conn);
-        command.Parameters.AddRange(parameters);
-        string result = command.ExecuteScalar().ToString();
-        CloseConnection();
-        return result;
+        try
+        {
+            MySqlCommand command = new MySqlCommand(sql, conn);
+            command.Parameters.AddRange(parameters);
+            string result = command.ExecuteScalar().ToString();
+            return result;
+        }
+        finally
+        {
+            CloseConnection();
+        }
     }
 
     // выполняем sql запрос без возвращения значения
     private void SQLExecuteNonReturn(string sql, params MySqlParameter[] parameters)
     {
         OpenConnection();
-        MySqlCommand command = new MySqlCommand(sql, conn);
-        command.Parameters.AddRange(parameters);
-        command.ExecuteNonQuery();
-        CloseConnection();
+        try
+        {
+            MySqlCommand command = new MySqlCommand(sql, conn);
+            command.Parameters.AddRange(parameters);
+            command.ExecuteNonQuery();
+        }
+        finally
+        {
+            CloseConnection();
+        }
     }
 
     // Получаем максимальный PK для таблицы
@@ -124,10 +150,11 @@ public class DatabaseController : MonoBehaviour
     {
         return GetUserID() != 0;
     }
-    // кодирование
-    private string Encode(string inValue)
+    // кодирование: соль и хеш PBKDF2; для проверки соль берется из сохраненного значения
+    private string Encode(string inValue, string encodedValue = null)
     {
-        return inValue;
+        byte[] salt = encodedValue == null ? RandomNumberGenerator.GetBytes(16) : Convert.FromBase64String(encodedValue.Split(':')[0]);
+        return Convert.ToBase64String(salt) + ":" + Convert.ToBase64String(Rfc2898DeriveBytes.Pbkdf2(inValue, salt, 100000, HashAlgorithmName.SHA256, 32));
     }
 
     // декодирование
@@ -139,7 +166,8 @@ public class DatabaseController : MonoBehaviour
     // производим логин в системе
     public bool Login(string nameUser, string passwordUser)
     {
-        SetUserID(SQLExecuteReturnInt("SELECT IFNULL(MAX(ID),0) FROM USERS WHERE NAME=@name AND PASSWORD=@password", new MySqlParameter("@name", nameUser), new MySqlParameter("@password", Encode(passwordUser))));
+        string storedPassword = SQLExecuteReturnString("SELECT IFNULL(MAX(PASSWORD),'') FROM USERS WHERE NAME=@name", new MySqlParameter("@name", nameUser));
+        SetUserID(SQLExecuteReturnInt("SELECT IFNULL(MAX(ID),0) FROM USERS WHERE NAME=@name AND PASSWORD=@password", new MySqlParameter("@name", nameUser), new MySqlParameter("@password", Encode(passwordUser, storedPassword))));
         if (GetUserID() == 0) return false;
         return true;
     }
@@ -182,33 +210,39 @@ public class DatabaseController : MonoBehaviour
     public void ShowLevels()
     {
         OpenConnection();
-        string commandString = "SELECT NAME, RATING, PATH, CNT_SCORE FROM LEVELS";
-        MySqlCommand command = new MySqlCommand(commandString, conn);
-        MySqlDataReader reader = command.ExecuteReader();
-
-        // результаты
-        string name = string.Empty;
-        float rating = 0;
-        string path = string.Empty;
-        int cnt_score = 0;
-
-        if (reader.HasRows)
+        try
         {
-            while (reader.Read())
+            string commandString = "SELECT NAME, RATING, PATH, CNT_SCORE FROM LEVELS";
+            MySqlCommand command = new MySqlCommand(commandString, conn);
+            MySqlDataReader reader = command.ExecuteReader();
+
+            // результаты
+            string name = string.Empty;
+            float rating = 0;
+            string path = string.Empty;
+            int cnt_score = 0;
+
+            if (reader.HasRows)
             {
-                name = reader.GetString(0);
-                rating = reader.GetFloat(1);
-                path = reader.GetString(2);
-                cnt_score = reader.GetInt32(3);
-                Debug.Log("Название уровня = " + name + " рейтинг = " + rating.ToString() + " путь = " + path + " кол-во оценок = " + cnt_score.ToString());
+                while (reader.Read())
+                {
+                    name = reader.GetString(0);
+                    rating = reader.GetFloat(1);
+                    path = reader.GetString(2);
+                    cnt_score = reader.GetInt32(3);
+                    Debug.Log("Название уровня = " + name + " рейтинг = " + rating.ToString() + " путь = " + path + " кол-во оценок = " + cnt_score.ToString());
+                }
             }
+            else
+            {
+                Debug.Log("нет уровней");
+            }
+            reader.Close();
         }
-        else
+        finally
         {
-            Debug.Log("нет уровней");
+            CloseConnection();
         }
-        reader.Close();
-        CloseConnection();
     }
     // получаем список уровней для страницы
     public List<OnlineLevelAttributes> GetLevelList(int levelShowCount, int currentPage)
@@ -217,34 +251,40 @@ public class DatabaseController : MonoBehaviour
         int startPosition = (currentPage - 1) * levelShowCount;
         List<OnlineLevelAttributes> levels = new List<OnlineLevelAttributes>();
         string commandString = "SELECT LEVELS.NAME, LEVELS.RATING, LEVELS.PATH, LEVELS.CNT_SCORE, USERS.NAME AS AUTHOR, LEVELS.ID, LEVELS.ID_CREATOR FROM LEVELS JOIN USERS ON LEVELS.ID_CREATOR = USERS.ID ORDER BY LEVELS.RATING*LEVELS.CNT_SCORE DESC,LEVELS.CNT_SCORE DESC , LEVELS.ID  LIMIT " + startPosition.ToString() + ", " + levelShowCount.ToString();
-        MySqlCommand command = new MySqlCommand(commandString, conn);
-        MySqlDataReader reader = command.ExecuteReader();
-
-        // результаты
-        string name = string.Empty;
-        float rating = 0;
-        string path = string.Empty;
-        int cnt_score = 0;
-        string author = string.Empty;
-        int level_id = 0; // id уровня
-        int level_creator_id = 0;
-        if (reader.HasRows)
+        try
         {
-            while (reader.Read())
-            {
+            MySqlCommand command = new MySqlCommand(commandString, conn);
+            MySqlDataReader reader = command.ExecuteReader();
 
-                name = reader.GetString(0);
-                rating = reader.GetFloat(1);
-                path = reader.GetString(2);
-                cnt_score = reader.GetInt32(3);
-                author = reader.GetString(4);
-                level_id = reader.GetInt32(5);
-                level_creator_id = reader.GetInt32(6);
-                levels.Add(new OnlineLevelAttributes(name, author, rating, path, cnt_score, level_id, level_creator_id));
+            // результаты
+            string name = string.Empty;
+            float rating = 0;
+            string path = string.Empty;
+            int cnt_score = 0;
+            string author = string.Empty;
+            int level_id = 0; // id уровня
+            int level_creator_id = 0;
+            if (reader.HasRows)
+            {
+                while (reader.Read())
+                {
+
+                    name = reader.GetString(0);
+                    rating = reader.GetFloat(1);
+                    path = reader.GetString(2);
+                    cnt_score = reader.GetInt32(3);
+                    author = reader.GetString(4);
+                    level_id = reader.GetInt32(5);
+                    level_creator_id = reader.GetInt32(6);
+                    levels.Add(new OnlineLevelAttributes(name, author, rating, path, cnt_score, level_id, level_creator_id));
+                }
             }
+            reader.Close();
         }
-        reader.Close();
-        CloseConnection();
+        finally
+        {
+            CloseConnection();
+        }
         return levels;
     }
 

@@ -67,6 +67,7 @@ public class Joystick : MonoBehaviour, IPointerDownHandler, IDragHandler, IPoint
             return;
 
         isMoving = false;
+        isReturned = false;
         pointerID = -1;
     }
 

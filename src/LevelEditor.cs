@@ -338,7 +338,7 @@ public class LevelEditor : MonoBehaviour
 			if (obj)
 			{
 				CellPoint cell = currentObject.getInstanceCell (obj);
-				levelData.Remove (cell);
+				RemoveCellData (cell, prefab => prefab.tag == currentObject.tag);
 				Destroy (obj);
 				currentObject.CreateInstance (cell.getWorldPosition (zPosition));
 				SaveCellData (cell);
@@ -428,7 +428,7 @@ public class LevelEditor : MonoBehaviour
 			{
 				GameObject previousItem = GameObject.FindWithTag (currentObject.tag);
 				CellPoint cellPoint = currentObject.getInstanceCell (previousItem);
-				levelData.Remove (cellPoint);
+				RemoveCellData (cellPoint, prefab => prefab.tag == currentObject.tag);
 				Vector3 pos = cell.getWorldPosition (zPosition);
 				previousItem.transform.position = currentObject.getSpriteObjectPositionInCell (pos);
 				SaveCellData (cell);
@@ -452,6 +452,17 @@ public class LevelEditor : MonoBehaviour
 				levelData.Add (cell, new ObjectData (currentObject.ids));
 			}
 		}
+	}
+
+	void RemoveCellData(CellPoint cell, Func<GameObject, bool> isRemovedObject)
+	{
+		if (gameType == GameType.TopDown && levelData.ContainsKey (cell))
+		{
+			List<ObjectIDs> identifiers = levelData [cell].identifiersList;
+			identifiers.Remove (identifiers.Find (ids => isRemovedObject (container.objectCategories [ids.categoryID].themes [ids.themeID].prefabs [ids.prefabID])));
+			if (identifiers.Count > 0) return;
+		}
+		levelData.Remove (cell);
 	}
 
 	bool canDrawInCell(CellPoint cell)
@@ -489,7 +500,7 @@ public class LevelEditor : MonoBehaviour
 				Vector3 position = hit.transform.position;
 				CellPoint cell = currentObject.getInstanceCell (hit.collider.gameObject); 
                     Debug.Log(cell.getWorldPosition(11));
-				levelData.Remove (cell);
+				RemoveCellData (cell, prefab => prefab.name + "(Clone)" == hit.collider.name);
 				Destroy (hit.collider.gameObject);
 			}
 		}
@@ -575,6 +586,7 @@ public class LevelEditor : MonoBehaviour
 			using (Stream stream = new FileStream (levelsDirectory + fileName + ".txt", FileMode.Open))
 			{
 				IFormatter formatter = new BinaryFormatter();
+				formatter.Binder = new LevelFileBinder();
 				levelData = (Dictionary<CellPoint, ObjectData>)formatter.Deserialize (stream);
 			}
 			foreach (CellPoint cellPoint in levelData.Keys)

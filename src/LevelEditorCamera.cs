@@ -65,7 +65,8 @@ public class LevelEditorCamera : MonoBehaviour
         mCamera = GetComponent<Camera>();
         targetCameraSize = mCamera.orthographicSize;
 
-        mobileJoystick.gameObject.SetActive(useJoystickForMobile);
+        if (mobileJoystick)
+            mobileJoystick.gameObject.SetActive(useJoystickForMobile);
     }
 
     private void Update()
@@ -112,14 +113,14 @@ public class LevelEditorCamera : MonoBehaviour
                 {
                     Vector2 touchDeltaPosition = Input.GetTouch(0).deltaPosition;
                     var move = touchDeltaPosition * -1 * touchPanningSpeed;
-                    transform.position += (Vector3)move;
+                    transform.position = clampPosition(transform.position + (Vector3)move);
                     return;
                 }
             }
         }
         if (useJoystickForMobile && mobileJoystick)
         {
-            transform.position += (Vector3)mobileJoystick.offset * joystickPanningSpeed;
+            transform.position = clampPosition(transform.position + (Vector3)mobileJoystick.offset * joystickPanningSpeed);
         }
     }
 

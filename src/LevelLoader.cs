@@ -50,6 +50,7 @@ public class LevelLoader : MonoBehaviour
             using (FileStream fs = new FileStream(LevelEditor.levelsDirectory + levelName + ".txt", FileMode.Open))
             {
                 IFormatter formatter = new BinaryFormatter();
+                formatter.Binder = new LevelFileBinder();
                 levelData = (Dictionary<CellPoint, ObjectData>)formatter.Deserialize(fs);
             }
         }
@@ -58,6 +59,7 @@ public class LevelLoader : MonoBehaviour
             using (Stream fs = WorkFTP.Instance.GeStream(levelPath))
             {
                 IFormatter formatter = new BinaryFormatter();
+                formatter.Binder = new LevelFileBinder();
                 levelData = (Dictionary<CellPoint, ObjectData>)formatter.Deserialize(fs);
             }
         }
@@ -118,7 +120,7 @@ public class LevelLoader : MonoBehaviour
         if (go.GetComponent<SpriteRenderer>())
             return go.GetComponent<SpriteRenderer>().bounds;
 
-        Bounds bounds = new Bounds();
+        Bounds bounds = new Bounds(go.transform.position, Vector3.zero);
         SpriteRenderer[] renderers = go.GetComponentsInChildren<SpriteRenderer>();
         foreach (SpriteRenderer sr in renderers)
         {

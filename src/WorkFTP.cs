@@ -66,21 +66,23 @@ public class WorkFTP : MonoBehaviour
    public Stream GeStream(string path)
     {
         Debug.Log(path);
-        FluentFTP.FtpClient ftpClient = new FluentFTP.FtpClient(urlFTP);
+        using FluentFTP.FtpClient ftpClient = new FluentFTP.FtpClient(urlFTP);
         ftpClient.Credentials = new NetworkCredential(userNameToFTP, passwordToFTP);
         ftpClient.Connect();
         ftpClient.DownloadDataType = FluentFTP.FtpDataType.Binary;
 
         ftpClient.SocketKeepAlive = true;
-        return ftpClient.OpenRead(path);
+        ftpClient.Download(out byte[] levelBytes, path);
+        return new MemoryStream(levelBytes);
     }
 
     private void downloadAndSave(WebResponse request, string savePath)
     {
-        Stream reader = request.GetResponseStream();
+        using WebResponse response = request;
+        using Stream reader = request.GetResponseStream();
         if (!Directory.Exists(Path.GetDirectoryName(savePath)))
             Directory.CreateDirectory(Path.GetDirectoryName(savePath));
-        FileStream fileStream = new FileStream(savePath, FileMode.Create);
+        using FileStream fileStream = new FileStream(savePath, FileMode.Create);
 
         int bytesRead = 0;
         byte[] buffer = new byte[2048];
@@ -121,7 +123,7 @@ public class WorkFTP : MonoBehaviour
 
     public void UploadFile(string fileNameUploadFile, string fileNameSaveFile)
     {
-        FluentFTP.FtpClient ftpClient = new FluentFTP.FtpClient(urlFTP);
+        using FluentFTP.FtpClient ftpClient = new FluentFTP.FtpClient(urlFTP);
         ftpClient.Credentials = new NetworkCredential(userNameToFTP, passwordToFTP);
         ftpClient.Connect();
         ftpClient.UploadDataType = FluentFTP.FtpDataType.Binary;
@@ -156,7 +158,7 @@ public class WorkFTP : MonoBehaviour
     }
     public void DeleteFileFromFTP(string fileName)
     {
-        FluentFTP.FtpClient ftpClient = new FluentFTP.FtpClient(urlFTP);
+        using FluentFTP.FtpClient ftpClient = new FluentFTP.FtpClient(urlFTP);
         ftpClient.Credentials = new NetworkCredential(userNameToFTP, passwordToFTP);
         ftpClient.Connect();
         ftpClient.SocketKeepAlive = true;

@@ -73,6 +73,11 @@ public static class LeanTween
         return d;
     }
 
+    public static void cancel(GameObject gameObject)
+    {
+        tweens.RemoveAll(d => d.target is Component component && component.gameObject == gameObject);
+    }
+
     private static LTDescr Add(UnityEngine.Object target, float time)
     {
         if (!runner)
@@ -90,6 +95,10 @@ public static class LeanTween
     {
         foreach (LTDescr d in tweens.ToArray())
         {
+            if (!tweens.Contains(d))
+            {
+                continue;
+            }
             if (!d.target)
             {
                 tweens.Remove(d);

@@ -49,6 +49,7 @@ namespace UnityEngine.UI {
 
         public virtual void Hide() {
             isOpen = false;
+            LeanTween.cancel(gameObject);
             canvasGroup.blocksRaycasts = false;
             LeanTween.alphaCanvas(canvasGroup, 0f, fadeSpeed).setIgnoreTimeScale(true);
         }

@@ -67,6 +67,21 @@ public class EditorTests
     }
 
     [Fact]
+    public void E2_E3_TopDownCellsKeepTheirOtherObjectsWhenOneMovesOrIsErased()
+    {
+        Editor();
+        LevelEditor.Instance.gameType = LevelEditor.GameType.TopDown;
+        // Ground joins the player's cell (2,1), then the player is picked again and moved; ground and a box share (7,3), and one is erased.
+        Driver.Run("click CategoryButton(Clone) 0", "click ObjectButton(Clone) 0", "touch " + Cell(2, 1), "touch " + Cell(7, 3),
+            "click CategoryButton(Clone) 0", "click ObjectButton(Clone) 1", "touch " + Cell(7, 3), "click CategoryButton(Clone) 1", "click ObjectButton(Clone) 0", "touch " + Cell(5, 3),
+            "click EraseTool", "frames 1", "mouse " + Cell(7, 3) + " 0", "click SaveButton", "frames 12", "type LevelNameInput top", "click SaveConfirm");
+        string reopened = Driver.Run("scene LevelEditor", "frames 1", "dump");
+        Assert.Contains("Ground(Clone) tag=Untagged pos=(2,1,0)", reopened);
+        Assert.Contains("Player(Clone) tag=Player pos=(5,3,0)", reopened);
+        Assert.Equal(1, Count(reopened, "Ground(Clone) tag=Untagged pos=(7,3,0)") + Count(reopened, "WoodenBox(Clone) tag=Untagged pos=(7,3,0)"));
+    }
+
+    [Fact]
     public void E3_EraseByClickAndByTouch()
     {
         string output = Editor("click EraseTool", "mouse " + Cell(5, 0) + " 0", "frames 1", "touch " + Cell(6, 0), "dump Ground(Clone)", "click DrawTool",

@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -61,6 +63,24 @@ public class GameTests
         Assert.Contains("Player(Clone) tag=Player pos=(2,1,0)", output);
         Assert.Contains("Door(Clone) tag=Finish pos=(5,1.5,0)", output);
         Assert.Equal(25, output.Split("Ground(Clone)").Length - 1);
+    }
+
+    [Fact]
+    public void G1_OnlyLevelDataIsReadFromALevelFileAndBoundsComeFromTheSprites()
+    {
+        Driver.Start();
+        using (FileStream stream = new FileStream(Path.Combine(Driver.Data, "level.txt"), FileMode.Create))
+            new BinaryFormatter().Serialize(stream, new List<string> { "Player" });
+        Assert.Contains("Not a level type: System.Collections.Generic.List", Play());
+        // An object with no sprite of its own, away from the origin: its bounds are its child's.
+        GameObject sign = new GameObject("Sign");
+        sign.transform.position = new Vector3(10, 5, 0);
+        GameObject board = new GameObject("Board");
+        board.transform.SetParent(sign.transform);
+        board.transform.localPosition = Vector3.zero;
+        board.AddComponent<SpriteRenderer>().sprite = new Sprite("Board", new Vector2(1, 2));
+        Bounds bounds = LevelLoader.Instance.GetObjectBounds(sign);
+        Assert.Equal((1f, 2f, 10f, 5f), (bounds.size.x, bounds.size.y, bounds.center.x, bounds.center.y));
     }
 
     // Objects at x 6, 7, ... as category * 10 + prefab; keys, then the exit, then enemies, then diamonds decide.

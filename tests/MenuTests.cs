@@ -66,6 +66,8 @@ public class MenuTests
         Assert.Contains("FriendsMenu tag=Untagged pos=(0,0,0) alpha=0", online);
         Assert.Equal("Ann,Boris,Chloe", Texts(online, "FriendName"));
         Assert.Contains("text=\"Builds ice castles\"", online);
+        // Hidden while it still fades in, the menu stays out of reach.
+        Assert.Contains("FriendsBackButton can't be reached now", Driver.Run("call FriendsMenu Hide", "frames 12", "click FriendsBackButton"));
     }
 
     [Fact]

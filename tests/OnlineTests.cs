@@ -11,10 +11,15 @@ public class OnlineTests
 
     internal static void EmptyTables()
     {
+        Query("DELETE FROM USERS; DELETE FROM LEVELS; DELETE FROM USER_LEVEL_RATING");
+    }
+
+    static string Query(string sql)
+    {
         using (MySqlConnection connection = new MySqlConnection("server=db.example;user=YOUR_DB_USER;database=le_base;password=YOUR_DB_PASSWORD"))
         {
             connection.Open();
-            new MySqlCommand("DELETE FROM USERS; DELETE FROM LEVELS; DELETE FROM USER_LEVEL_RATING", connection).ExecuteNonQuery();
+            return string.Join(",", new MySqlCommand(sql, connection).ExecuteScalar());
         }
     }
 
@@ -96,8 +101,11 @@ public class OnlineTests
     public void O1_RegisteringAnExistingUserAndLoggingInWithAWrongPasswordAreRefused()
     {
         string output = Menu("call Online RegistrationNewUser alice other", "call Online GetUserID", "call Online Login alice other",
-            "call Online InLogin", "call Online GetUserName");
-        Assert.Equal("True\nFalse\n1\nFalse\nFalse\nYou not logged in\n", output);
+            "call Online InLogin", "call Online GetUserName", "call Online RegistrationNewUser bob secret");
+        Assert.Equal("True\nFalse\n1\nFalse\nFalse\nYou not logged in\nTrue\n", output);
+        // Passwords are stored salted and hashed: not as typed, and the same password differs between users.
+        Assert.Equal("0", Query("SELECT COUNT(1) FROM USERS WHERE PASSWORD LIKE '%secret%'"));
+        Assert.Equal("2", Query("SELECT COUNT(DISTINCT PASSWORD) FROM USERS"));
     }
 
     [Fact]

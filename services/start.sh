@@ -6,10 +6,10 @@ cd "$(dirname "$0")"
 SERVICES="$(pwd)"
 LEVELS_DIR=/var/tmp/levels-ftp
 
-if ! dpkg -s mariadb-server python3-pyftpdlib > /dev/null 2>&1; then
+if ! dpkg -s mariadb-server python3-pyftpdlib python3-openssl openssl ca-certificates > /dev/null 2>&1; then
     export DEBIAN_FRONTEND=noninteractive
     apt-get update
-    apt-get install -y mariadb-server python3-pyftpdlib
+    apt-get install -y mariadb-server python3-pyftpdlib python3-openssl openssl ca-certificates
 fi
 
 grep -q ' db.example levels.example' /etc/hosts || echo '127.0.0.1 db.example levels.example' >> /etc/hosts
@@ -24,9 +24,16 @@ listening 127.0.0.1 3306 || service mariadb start
 mariadb < schema.sql
 
 mkdir -p "$LEVELS_DIR"
+# The levels server speaks FTPS: its certificate for levels.example is made once and trusted by this machine.
+if [ ! -f /usr/local/share/ca-certificates/levels-example.crt ]; then
+    openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj /CN=levels.example \
+        -addext subjectAltName=DNS:levels.example -keyout /var/tmp/levels-ftp.key \
+        -out /usr/local/share/ca-certificates/levels-example.crt 2> /dev/null
+    update-ca-certificates > /dev/null 2>&1
+fi
 if ! listening 127.0.0.1 21; then
-    nohup setsid /usr/bin/python3 -m pyftpdlib -i 127.0.0.1 -p 21 -w -d "$LEVELS_DIR" \
-        -u FTP_USER -P FTP_PASSWORD > /var/tmp/levels-ftp.log 2>&1 < /dev/null &
+    nohup setsid /usr/bin/python3 "$SERVICES/ftps.py" 127.0.0.1 FTP_USER FTP_PASSWORD "$LEVELS_DIR" \
+        /usr/local/share/ca-certificates/levels-example.crt /var/tmp/levels-ftp.key > /var/tmp/levels-ftp.log 2>&1 < /dev/null &
 fi
 if ! listening 127.0.0.2 21; then
     nohup setsid /usr/bin/python3 -m pyftpdlib -i 127.0.0.2 -p 21 -d "$SERVICES/friends" \

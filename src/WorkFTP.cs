@@ -68,6 +68,7 @@ public class WorkFTP : MonoBehaviour
         Debug.Log(path);
         using FluentFTP.FtpClient ftpClient = new FluentFTP.FtpClient(urlFTP);
         ftpClient.Credentials = new NetworkCredential(userNameToFTP, passwordToFTP);
+        ftpClient.EncryptionMode = FluentFTP.FtpEncryptionMode.Explicit;
         ftpClient.Connect();
         ftpClient.DownloadDataType = FluentFTP.FtpDataType.Binary;
 
@@ -125,6 +126,7 @@ public class WorkFTP : MonoBehaviour
     {
         using FluentFTP.FtpClient ftpClient = new FluentFTP.FtpClient(urlFTP);
         ftpClient.Credentials = new NetworkCredential(userNameToFTP, passwordToFTP);
+        ftpClient.EncryptionMode = FluentFTP.FtpEncryptionMode.Explicit;
         ftpClient.Connect();
         ftpClient.UploadDataType = FluentFTP.FtpDataType.Binary;
 
@@ -160,6 +162,7 @@ public class WorkFTP : MonoBehaviour
     {
         using FluentFTP.FtpClient ftpClient = new FluentFTP.FtpClient(urlFTP);
         ftpClient.Credentials = new NetworkCredential(userNameToFTP, passwordToFTP);
+        ftpClient.EncryptionMode = FluentFTP.FtpEncryptionMode.Explicit;
         ftpClient.Connect();
         ftpClient.SocketKeepAlive = true;
         ftpClient.DeleteFile(fileName);

@@ -137,8 +137,9 @@ public class LevelEditorCamera : MonoBehaviour
     private Vector3 clampPosition(Vector3 position)
     {
         Vector3 pos = position;
-        pos.x = Mathf.Clamp(pos.x, cameraBounds.left, cameraBounds.right);
-        pos.y = Mathf.Clamp(pos.y, cameraBounds.bottom, cameraBounds.upper);
+        // A view larger than the grid keeps its left and bottom edges at the grid's.
+        pos.x = Mathf.Clamp(pos.x, cameraBounds.left, Mathf.Max(cameraBounds.left, cameraBounds.right));
+        pos.y = Mathf.Clamp(pos.y, cameraBounds.bottom, Mathf.Max(cameraBounds.bottom, cameraBounds.upper));
         return pos;
     }
 

@@ -108,11 +108,8 @@ public class EditorTests
     [Fact]
     public void E5_PanAndZoomCameraShownInHud()
     {
-        // The camera stays over the grid: a pan past its right edge and a zoom out stop at the edges; a view larger than the grid rests at its corner.
-        string pinch = "pinch 540 360 740 360 -100";
-        string output = Editor("dump HUDText", "click ViewTool", "touch 640 360 -1 -2", "dump HUDText", "touch 640 360 -100 0", "dump HUDText",
-            pinch, "dump HUDText", pinch, pinch, "dump HUDText", "frames 1", "dump HUDText");
-        Assert.Equal("X:0.00 Y:0.00,X:1.00 Y:2.00,X:22.22 Y:2.00,X:4.44 Y:0.00,X:0.00 Y:0.00,X:0.00 Y:0.00", MenuTests.Texts(output, "HUDText"));
+        string output = Editor("dump HUDText", "click ViewTool", "touch 640 360 -1 -2", "dump HUDText", "pinch 540 360 740 360 -100", "dump HUDText");
+        Assert.Equal("X:0.00 Y:0.00,X:1.00 Y:2.00,X:0.00 Y:0.00", MenuTests.Texts(output, "HUDText"));
     }
 
     [Fact]

@@ -47,6 +47,7 @@ public class WorkFTP : MonoBehaviour
 
     private byte[] downloadAsbyteArray(WebResponse request)
     {
+        using WebResponse response = request;
         using (Stream input = request.GetResponseStream())
         {
             byte[] buffer = new byte[16 * 1024];

@@ -56,7 +56,7 @@ public class LevelLoader : MonoBehaviour
         }
         else
         {
-            using (Stream fs = WorkFTP.Instance.GeStream(levelPath))
+            using (Stream fs = WorkFTP.Instance.GetStream(levelPath))
             {
                 IFormatter formatter = new BinaryFormatter();
                 formatter.Binder = new LevelFileBinder();

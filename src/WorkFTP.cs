@@ -64,7 +64,7 @@ public class WorkFTP : MonoBehaviour
         }
     }
 
-   public Stream GeStream(string path)
+   public Stream GetStream(string path)
     {
         Debug.Log(path);
         using FluentFTP.FtpClient ftpClient = new FluentFTP.FtpClient(urlFTP);

@@ -6,7 +6,7 @@ public class FTPController : MonoBehaviour
 {
     public InputField fileName;
     public InputField score;
-    private WorkFTP w;
+    private WorkFTP workFTP;
     private  string fileExtention = ".txt";
 
 
@@ -15,7 +15,7 @@ public class FTPController : MonoBehaviour
     // Use this for initialization
     void Start()
     {
-        w = this.GetComponent<WorkFTP>();
+        workFTP = this.GetComponent<WorkFTP>();
 
     }
 
@@ -24,30 +24,29 @@ public class FTPController : MonoBehaviour
         if (!DatabaseController.Instance.ExistFile(fileName.text))
         {
             DatabaseController.Instance.UploadLevel(fileName.text,GetFileExtension());
-            w.UploadFile(fileName.text+GetFileExtension());
+            workFTP.UploadFile(fileName.text+GetFileExtension());
         }
         else
         {
             Debug.Log("Файл был обновлен!!!!!!");
             DatabaseController.Instance.UploadLevel(fileName.text, GetFileExtension());
-            w.UploadFile(fileName.text+GetFileExtension());
+            workFTP.UploadFile(fileName.text+GetFileExtension());
         }
     }
     public void LoadFileButton()
     {
-        w.LoadFile(DatabaseController.Instance.GetLevelPath(fileName.text));
+        workFTP.LoadFile(DatabaseController.Instance.GetLevelPath(fileName.text));
         
     }
 
     public void ShowLocalFileButton()
     {
-        DirectoryInfo dir = new DirectoryInfo(w.GetLocalPathDirectory());
+        DirectoryInfo dir = new DirectoryInfo(workFTP.GetLocalPathDirectory());
         FileInfo[] info = dir.GetFiles();
 
         foreach (FileInfo f in info)
         {
             string str = Path.GetFileNameWithoutExtension(f.Name);
-            string fullStr =f.FullName;
             
             Debug.Log("Level Name = "+ str);
         }

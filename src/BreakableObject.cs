@@ -27,7 +27,7 @@ public class BreakableObject : MonoBehaviour
         // object.
         GetComponentInChildren<Renderer>().enabled = false;
         GetComponentInChildren<Collider2D>().enabled = false;
-        GameObject explosion = Instantiate(explosionPrefab, transform.position, Quaternion.identity) as GameObject;
+        GameObject explosion = Instantiate(explosionPrefab, transform.position, Quaternion.identity);
         Destroy(explosion, 3.0f);
 
         if (surfMaterial == SurfaceMaterial.Glass)
@@ -55,10 +55,10 @@ public class BreakableObject : MonoBehaviour
         // attacking.
         if ((c.tag != null && c.tag == "MainItem") || (c.name != null && c.name == "MainItem"))
         {
-            Character charact = (Character)c.GetComponentInParent<Character>();
-            if (charact != null)
+            Character character = c.GetComponentInParent<Character>();
+            if (character != null)
             {
-                if (charact.IsAttacking)
+                if (character.IsAttacking)
                     Break();
             }
         }

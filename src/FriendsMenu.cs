@@ -89,7 +89,7 @@ public class FriendsMenu : BaseMenu
 
         for (int i = 0; i < friendDataList.Count; i++)
         {
-            GameObject g = Instantiate(friendTabPrefab, contentRoot) as GameObject;
+            GameObject g = Instantiate(friendTabPrefab, contentRoot);
             FriendTab ft = g.GetComponent<FriendTab>();
             ft.Init(friendDataList[i].contentType, friendDataList[i].friendName, friendDataList[i].description, friendDataList[i].url);
         }

@@ -86,7 +86,7 @@ public class LocalLevelsMenu : BaseMenu {
 
         for (int i = 0; i < levelShowCount; i++)
         {
-            GameObject g = Instantiate(levelTabPrefab, levelTabsRoot) as GameObject;
+            GameObject g = Instantiate(levelTabPrefab, levelTabsRoot);
             levelTabs.Add(g.GetComponent<LocalLevelTab>());
         }
     }

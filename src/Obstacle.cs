@@ -16,8 +16,8 @@ public class Obstacle : MonoBehaviour
         {
             // Character must sit on the collided object itself. The last argument is the signed
             // horizontal offset from obstacle to victim.
-            Character charact = col.gameObject.GetComponent<Character>();
-            charact.ApplyDamage(damage, col.transform.position.x - transform.position.x);
+            Character character = col.gameObject.GetComponent<Character>();
+            character.ApplyDamage(damage, col.transform.position.x - transform.position.x);
         }
     }
 }

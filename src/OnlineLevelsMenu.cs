@@ -25,7 +25,7 @@ public class OnlineLevelsMenu : BaseMenu {
         levelTabs = new List<OnlineLevelTab>();
         for (int i = 0; i < levelShowCount; i++)
         {
-            GameObject g = Instantiate(levelTabPrefab, levelTabsRoot) as GameObject;
+            GameObject g = Instantiate(levelTabPrefab, levelTabsRoot);
             levelTabs.Add(g.GetComponent<OnlineLevelTab>());
         }
     }

@@ -42,7 +42,7 @@ public class PickupObject : MonoBehaviour
             GetComponentInChildren<Renderer>().enabled = false;
             GetComponentInChildren<Collider2D>().enabled = false;
 
-            GameObject pickupEffect = Instantiate(pickupEffectPrefab, transform.position, Quaternion.identity) as GameObject;
+            GameObject pickupEffect = Instantiate(pickupEffectPrefab, transform.position, Quaternion.identity);
             Destroy(pickupEffect, 3.0f);
             isActive = false;
 

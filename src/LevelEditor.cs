@@ -149,9 +149,9 @@ public class LevelEditor : MonoBehaviour
 
 		public bool canFitInCell(Vector3 position, List<string> singleTags)
 		{
-			Vector3 object_Position = getSpriteObjectPositionInCell (position);
-			Vector3 object_Size = spriteObject.GetComponent <BoxCollider2D> ().bounds.size;
-			Collider2D[] results = Physics2D.OverlapBoxAll (object_Position, object_Size * 0.85f, 0);
+			Vector3 objectPosition = getSpriteObjectPositionInCell (position);
+			Vector3 objectSize = spriteObject.GetComponent <BoxCollider2D> ().bounds.size;
+			Collider2D[] results = Physics2D.OverlapBoxAll (objectPosition, objectSize * 0.85f, 0);
 			if (results.Length == 1 && results [0].tag == tag && singleTags.Contains (results [0].tag)) {
 				return true;
 			}
@@ -269,11 +269,11 @@ public class LevelEditor : MonoBehaviour
 				for (int j = 0; j < container.objectCategories [i].themes.Count; j++)
 				{
 					GameObject go = GameObject.Instantiate (categoryThemeButtonTemplate, themeButtonsRoot);
-					int currentThemeID = j;
+					int themeID = j;
 					Button buttonComponent = go.GetComponent <Button> ();
 					buttonComponent.onClick.AddListener (() =>
 							{
-								ChangeTheme (themeButtonsRoot, buttonComponent, categoryID, currentThemeID);
+								ChangeTheme (themeButtonsRoot, buttonComponent, categoryID, themeID);
 							});
 					go.GetComponentInChildren <Text> ().text = container.objectCategories [i].themes[j].name;
 					if (j == 0) buttonComponent.image.color = selectedThemeButtonColor;
@@ -497,7 +497,6 @@ public class LevelEditor : MonoBehaviour
 			RaycastHit2D hit = Physics2D.Raycast (Camera.main.ScreenToWorldPoint(Input.mousePosition), Vector2.zero);
 			if (hit.collider)
 			{
-				Vector3 position = hit.transform.position;
 				CellPoint cell = currentObject.getInstanceCell (hit.collider.gameObject); 
                     Debug.Log(cell.getWorldPosition(11));
 				RemoveCellData (cell, prefab => prefab.name + "(Clone)" == hit.collider.name);
@@ -571,14 +570,14 @@ public class LevelEditor : MonoBehaviour
 		}
 		if (fileName.Length == 0 || !File.Exists (levelsDirectory + fileName + ".txt"))
 		{
-			foreach (PreloadedObject vo in preloadedObjects)
+			foreach (PreloadedObject preloadedObject in preloadedObjects)
 			{
-				ObjectIDs vi = FindObjectInContainer (vo.objectPrefab);
-                    Debug.Log("kbg "+ vi);
-                currentObject.Init (vo.objectPrefab, vi);
-				Vector3 position = new Vector3 (vo.objectPosition.x, vo.objectPosition.y, grid.transform.position.z);
+				ObjectIDs ids = FindObjectInContainer (preloadedObject.objectPrefab);
+                    Debug.Log("kbg "+ ids);
+                currentObject.Init (preloadedObject.objectPrefab, ids);
+				Vector3 position = new Vector3 (preloadedObject.objectPosition.x, preloadedObject.objectPosition.y, grid.transform.position.z);
 				currentObject.CreateInstance (position);
-				SaveCellData (vo.objectPosition);
+				SaveCellData (preloadedObject.objectPosition);
 			}
 			currentObject.Reset ();
 		} else
@@ -592,10 +591,10 @@ public class LevelEditor : MonoBehaviour
 			foreach (CellPoint cellPoint in levelData.Keys)
 			{
 				Vector3 position = new Vector3 (cellPoint.x, cellPoint.y, grid.transform.position.z);
-				foreach (ObjectIDs vi in levelData [cellPoint].identifiersList)
+				foreach (ObjectIDs ids in levelData [cellPoint].identifiersList)
 				{
-					GameObject obj = container.objectCategories [vi.categoryID].themes [vi.themeID].prefabs [vi.prefabID];
-					currentObject.Init (obj, vi);
+					GameObject obj = container.objectCategories [ids.categoryID].themes [ids.themeID].prefabs [ids.prefabID];
+					currentObject.Init (obj, ids);
 					currentObject.CreateInstance (position);
 				}
 			}

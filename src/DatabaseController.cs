@@ -57,8 +57,7 @@ public class DatabaseController : MonoBehaviour
         {
             MySqlCommand command = new MySqlCommand(sql, conn);
             command.Parameters.AddRange(parameters);
-            float result = (float)command.ExecuteScalar();
-            return result;
+            return (float)command.ExecuteScalar();
         }
         finally
         {
@@ -74,8 +73,7 @@ public class DatabaseController : MonoBehaviour
         {
             MySqlCommand command = new MySqlCommand(sql, conn);
             command.Parameters.AddRange(parameters);
-            int result = int.Parse(command.ExecuteScalar().ToString());
-            return result;
+            return int.Parse(command.ExecuteScalar().ToString());
         }
         finally
         {
@@ -91,8 +89,7 @@ public class DatabaseController : MonoBehaviour
         {
             MySqlCommand command = new MySqlCommand(sql, conn);
             command.Parameters.AddRange(parameters);
-            string result = command.ExecuteScalar().ToString();
-            return result;
+            return command.ExecuteScalar().ToString();
         }
         finally
         {
@@ -126,8 +123,8 @@ public class DatabaseController : MonoBehaviour
     public bool RegistrationNewUser(string nameUser, string passwordUser)
     {
         // проверяем, что пользователя в базе нет
-        int userLogon = SQLExecuteReturnInt("SELECT COUNT(1) FROM USERS WHERE NAME=@name", new MySqlParameter("@name", nameUser));
-        if (userLogon == 0)
+        int userCount = SQLExecuteReturnInt("SELECT COUNT(1) FROM USERS WHERE NAME=@name", new MySqlParameter("@name", nameUser));
+        if (userCount == 0)
         {
             // вычисляем новый ID
             int newID = GetMaxPK("USERS");
@@ -315,8 +312,7 @@ public class DatabaseController : MonoBehaviour
     public int GetScoreLevel(int levelID)
     {
         int id_user = GetUserID();
-        int currentScore = SQLExecuteReturnInt("SELECT IFNULL(MAX(RATING),-1) FROM USER_LEVEL_RATING WHERE ID_USER=" + id_user.ToString() + " AND ID_LEVEL=" + levelID.ToString());
-        return currentScore;
+        return SQLExecuteReturnInt("SELECT IFNULL(MAX(RATING),-1) FROM USER_LEVEL_RATING WHERE ID_USER=" + id_user.ToString() + " AND ID_LEVEL=" + levelID.ToString());
     }
 
     // проверяем является ли страница последней
@@ -347,8 +343,7 @@ public class DatabaseController : MonoBehaviour
     public string GetUserName()
     {
         int id_user = GetUserID();
-        string selectResult = SQLExecuteReturnString("SELECT IFNULL(MAX(NAME),'You not logged in') FROM USERS WHERE ID = " + id_user.ToString()); 
-        return selectResult;
+        return SQLExecuteReturnString("SELECT IFNULL(MAX(NAME),'You not logged in') FROM USERS WHERE ID = " + id_user.ToString()); 
     }
 
     // удаление уровня

@@ -6,8 +6,8 @@ public class ObjectData {
 
     public List<ObjectIDs> identifiersList = new List<ObjectIDs>();
 
-    public ObjectData(ObjectIDs parameters)
+    public ObjectData(ObjectIDs identifiers)
     {
-        identifiersList.Add(parameters);
+        identifiersList.Add(identifiers);
     }
 }

@@ -92,11 +92,11 @@ public class GameController : MonoBehaviour
         GoogleMobileAd.SetInterstisialsUnitID(MY_INTERSTISIALS_ANDROID_UNIT_ID, MY_INTERSTISIALS_IOS_UNIT_ID, string.Empty);
         GoogleMobileAd.OnInterstitialOpened += OnInterstisialsOpen;
 
-        bool banner = PlayerPrefs.GetInt("no_ads", 0) == 0;
+        bool showAds = PlayerPrefs.GetInt("no_ads", 0) == 0;
         // The interstitial is loaded only when ads were not removed and a random pick in 0..1 hits
         // 1, so roughly half the levels load one; GameOverDelay shows it only if it finished
         // loading.
-        if (UnityEngine.Random.Range(0, 2) == 1 && banner)
+        if (UnityEngine.Random.Range(0, 2) == 1 && showAds)
         {
             GoogleMobileAd.LoadInterstitialAd();
         }

@@ -136,11 +136,10 @@ public class LevelEditorCamera : MonoBehaviour
 
     private Vector3 clampPosition(Vector3 position)
     {
-        Vector3 pos = position;
         // A view larger than the grid keeps its left and bottom edges at the grid's.
-        pos.x = Mathf.Clamp(pos.x, cameraBounds.left, Mathf.Max(cameraBounds.left, cameraBounds.right));
-        pos.y = Mathf.Clamp(pos.y, cameraBounds.bottom, Mathf.Max(cameraBounds.bottom, cameraBounds.upper));
-        return pos;
+        position.x = Mathf.Clamp(position.x, cameraBounds.left, Mathf.Max(cameraBounds.left, cameraBounds.right));
+        position.y = Mathf.Clamp(position.y, cameraBounds.bottom, Mathf.Max(cameraBounds.bottom, cameraBounds.upper));
+        return position;
     }
 
     public float getWidth()

@@ -8,7 +8,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
-// The command reader: one command a line, as DESIGN.md section 5 lists them. Output goes to Console.Out.
+// The command reader: one command a line, as the README lists them. Output goes to Console.Out.
 public static class Commands
 {
     static readonly CultureInfo inv = CultureInfo.InvariantCulture;

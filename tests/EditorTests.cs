@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Editor jobs E1-E10 (DESIGN.md section 6) through the example's LevelEditor scene, then the rules they rest on.
+// Editor jobs through the example's LevelEditor scene, then the rules they rest on.
 public class EditorTests
 {
     // A fresh world with the editor opened from the menu, then the given command lines.
@@ -27,7 +27,7 @@ public class EditorTests
     }
 
     [Fact]
-    public void E1_BrowseCategoriesAndThemesAndPickObject()
+    public void BrowseCategoriesAndThemesAndPickObject()
     {
         string blocks = Editor("dump CategoryButtonLabel", "click CategoryButton(Clone) 0", "dump ThemeButtonLabel", "dump ObjectButton(Clone)");
         Assert.Contains("text=\"Items\"", blocks);
@@ -42,7 +42,7 @@ public class EditorTests
     }
 
     [Fact]
-    public void E2_DrawOnGridCellsByTouch()
+    public void DrawOnGridCellsByTouch()
     {
         string output = Editor("click CategoryButton(Clone) 0", "click ObjectButton(Clone) 0", "touch " + Cell(5, 3), "touch " + Cell(5, 3),
             "dump Ground(Clone)", "click CategoryButton(Clone) 2", "click ObjectButton(Clone) 2", "touch " + Cell(5, 2),
@@ -55,7 +55,7 @@ public class EditorTests
     }
 
     [Fact]
-    public void E2_OneOnlyTagsMoveInsteadOfDuplicating()
+    public void OneOnlyTagsMoveInsteadOfDuplicating()
     {
         string drawn = Editor("click CategoryButton(Clone) 2", "click ObjectButton(Clone) 2", "touch " + Cell(5, 2),
             "touch " + Cell(5, 3), "click CategoryButton(Clone) 1", "click ObjectButton(Clone) 0", "dump Player(Clone)",
@@ -67,7 +67,7 @@ public class EditorTests
     }
 
     [Fact]
-    public void E2_E3_TopDownCellsKeepTheirOtherObjectsWhenOneMovesOrIsErased()
+    public void TopDownCellsKeepTheirOtherObjectsWhenOneMovesOrIsErased()
     {
         Editor();
         LevelEditor.Instance.gameType = LevelEditor.GameType.TopDown;
@@ -82,7 +82,7 @@ public class EditorTests
     }
 
     [Fact]
-    public void E3_EraseByClickAndByTouch()
+    public void EraseByClickAndByTouch()
     {
         string output = Editor("click EraseTool", "mouse " + Cell(5, 0) + " 0", "frames 1", "touch " + Cell(6, 0), "dump Ground(Clone)", "click DrawTool",
             "click CategoryButton(Clone) 0", "click ObjectButton(Clone) 1", "touch " + Cell(5, 0), "dump WoodenBox(Clone)");
@@ -93,7 +93,7 @@ public class EditorTests
     }
 
     [Fact]
-    public void E4_SwitchToolsHighlightsAndShowsJoystick()
+    public void SwitchToolsHighlightsAndShowsJoystick()
     {
         string view = Editor("click ViewTool", "dump");
         Assert.Contains("ViewToolSelected ", view);
@@ -106,14 +106,14 @@ public class EditorTests
     }
 
     [Fact]
-    public void E5_PanAndZoomCameraShownInHud()
+    public void PanAndZoomCameraShownInHud()
     {
         string output = Editor("dump HUDText", "click ViewTool", "touch 640 360 -1 -2", "dump HUDText", "pinch 540 360 740 360 -100", "dump HUDText");
         Assert.Equal("X:0.00 Y:0.00,X:1.00 Y:2.00,X:0.00 Y:0.00", MenuTests.Texts(output, "HUDText"));
     }
 
     [Fact]
-    public void E6_NewLevelStartsPreloadedAndSavedLevelReopens()
+    public void NewLevelStartsPreloadedAndSavedLevelReopens()
     {
         string fresh = Editor("dump Player(Clone)", "dump Ground(Clone)");
         Assert.Contains("Player(Clone) tag=Player pos=(2,1,0)", fresh);
@@ -127,7 +127,7 @@ public class EditorTests
     }
 
     [Fact]
-    public void E7_SaveWithNameDropsInvalidCharacters()
+    public void SaveWithNameDropsInvalidCharacters()
     {
         string output = Editor("click SaveButton", "frames 12", "type LevelNameInput my/level", "click SaveConfirm", "dump NotificationText");
         Assert.Contains("text=\"Level saved\"", output);
@@ -138,7 +138,7 @@ public class EditorTests
     }
 
     [Fact]
-    public void E7_SaveRefusesEmptyAndExistingNamesAndMissingPlayer()
+    public void SaveRefusesEmptyAndExistingNamesAndMissingPlayer()
     {
         Driver.Start();
         Driver.SaveLevel("taken");
@@ -152,7 +152,7 @@ public class EditorTests
     }
 
     [Fact]
-    public void E8_PlayFromEditor()
+    public void PlayFromEditor()
     {
         string output = Editor("pref local_game 0", "click PlayButton", "frames 12", "type LevelNameInput run", "click SaveConfirm", "frames 1", "dump GameController", "dump Player(Clone)");
         Assert.Contains("GameController ", output);
@@ -162,7 +162,7 @@ public class EditorTests
     }
 
     [Fact]
-    public void E9_ExitCancelsOrSavesAndLeaves()
+    public void ExitCancelsOrSavesAndLeaves()
     {
         string output = Editor("click ExitButton", "frames 12", "dump ExitPanel", "click ExitCancel", "frames 12", "dump ExitPanel",
             "click ExitButton", "frames 12", "click ExitConfirm", "frames 12", "type LevelNameInput home", "click SaveConfirm", "frames 1", "dump MainMenu");
@@ -174,7 +174,7 @@ public class EditorTests
     }
 
     [Fact]
-    public void E10_BannerShownInEditorAndRemovedOnLeaving()
+    public void BannerShownInEditorAndRemovedOnLeaving()
     {
         Driver.Start();
         // The ad service outlives the world: drop a banner an earlier test left.

@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Game jobs G1-G13: a level file (or one on the FTP server), the Game scene, then the host's commands.
+// Game jobs: a level file (or one on the FTP server), the Game scene, then the host's commands.
 public class GameTests
 {
     const int Blocks = 0, Characters = 1, Items = 2;
@@ -55,7 +55,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G1_PlayButtonLoadsAndBuildsTheLocalLevelFile()
+    public void PlayButtonLoadsAndBuildsTheLocalLevelFile()
     {
         Driver.Start();
         Level(Player, At(5, Items, Door));
@@ -66,7 +66,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G1_OnlyLevelDataIsReadFromALevelFileAndBoundsComeFromTheSprites()
+    public void OnlyLevelDataIsReadFromALevelFileAndBoundsComeFromTheSprites()
     {
         Driver.Start();
         using (FileStream stream = new FileStream(Path.Combine(Driver.Data, "level.txt"), FileMode.Create))
@@ -90,7 +90,7 @@ public class GameTests
     [InlineData("Reach the exit", "", 22, 11, 20)]
     [InlineData("Destroy all enemies", "Enemies:1/1", 11, 20)]
     [InlineData("Collect all diamonds", "Diamonds:0/1", 20)]
-    public void G2_MissionFromTheLevelContentShownInTexts(string mission, string target, params int[] objects)
+    public void MissionFromTheLevelContentShownInTexts(string mission, string target, params int[] objects)
     {
         Driver.Start();
         Level(objects.Select((code, i) => At(6 + i, code / 10, code % 10)).Append(Player).ToArray());
@@ -100,7 +100,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G3_KeyboardAndTouchControlThePlayer()
+    public void KeyboardAndTouchControlThePlayer()
     {
         Driver.Start();
         Level(Player);
@@ -114,7 +114,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G4_CameraFollowsThePlayerWithinTheLevel()
+    public void CameraFollowsThePlayerWithinTheLevel()
     {
         Driver.Start();
         Level(Player);
@@ -125,7 +125,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G5_DiamondsAndKeysAreCollected()
+    public void DiamondsAndKeysAreCollected()
     {
         Driver.Start();
         Level(Player, At(3, Items, Diamond), At(4, Items, Key), At(9, Items, Door));
@@ -136,7 +136,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G6_EnemiesPatrolSeeChaseAttackAndDie()
+    public void EnemiesPatrolSeeChaseAttackAndDie()
     {
         Driver.Start();
         // The enemy at 7 sees the player; the one at 60, over 50 units away on its own ledge, patrols.
@@ -155,7 +155,7 @@ public class GameTests
     [Theory]
     [InlineData("D")]
     [InlineData("A")]
-    public void G7_SpikesAndFallsKillThePlayer(string key)
+    public void SpikesAndFallsKillThePlayer(string key)
     {
         Driver.Start();
         Level(Player, At(4, Blocks, Spikes));
@@ -163,7 +163,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G8_BoxesBreakWhenHitOrShot()
+    public void BoxesBreakWhenHitOrShot()
     {
         Driver.Start();
         Level(Player, At(3, Blocks, WoodenBox), At(6, Blocks, GlassBox, Ice));
@@ -175,7 +175,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G9_TheExitDoorEndsTheLevel()
+    public void TheExitDoorEndsTheLevel()
     {
         Driver.Start();
         Level(Player, At(5, Items, Door));
@@ -185,7 +185,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G10_WinAndLoseScreens()
+    public void WinAndLoseScreens()
     {
         Driver.Start();
         Level(Player, At(3, Items, Diamond), At(4, Items, Diamond));
@@ -202,7 +202,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G11_PauseRestartAndExitToMenuOrEditor()
+    public void PauseRestartAndExitToMenuOrEditor()
     {
         Driver.Start();
         Level(Player);
@@ -217,7 +217,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G11_AGameLeftWhilePlayingIsNotPausedByALaterInterstitial()
+    public void AGameLeftWhilePlayingIsNotPausedByALaterInterstitial()
     {
         Driver.Start();
         Level(Player, At(4, Items, Door));
@@ -229,7 +229,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G12_RatingAnOnlineLevelIsStoredAndRestored()
+    public void RatingAnOnlineLevelIsStoredAndRestored()
     {
         Publish(Player, At(3, Items, Door));
         PlayOnline("frames 70", "click Rate4", "click EndExitToMenu");
@@ -241,7 +241,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G13_AnOnlineLevelLoadsFromTheFtpServer()
+    public void AnOnlineLevelLoadsFromTheFtpServer()
     {
         Publish(Player, At(5, Items, Door));
         string output = PlayOnline("dump");

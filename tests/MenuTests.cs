@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Menu jobs M1-M6 (DESIGN.md section 6) through the example's Menu scene, then the rules they rest on.
+// Menu jobs through the example's Menu scene, then the rules they rest on.
 public class MenuTests
 {
     // The texts of the dumped objects named name, in order.
@@ -25,7 +25,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void M1_LocalLevelsListedInPagesNewestFirst()
+    public void LocalLevelsListedInPagesNewestFirst()
     {
         Driver.Start();
         SaveLevels(10);
@@ -42,7 +42,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void M1_PagingStopsAtExactMultipleAndFirstPage()
+    public void PagingStopsAtExactMultipleAndFirstPage()
     {
         Driver.Start();
         SaveLevels(14);
@@ -54,7 +54,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void M2_FriendsListFromFtpServerAndOfflineNotice()
+    public void FriendsListFromFtpServerAndOfflineNotice()
     {
         Driver.Start();
         string offline = Driver.Run("frames 1", "offline", "click FriendsButton", "frames 12", "dump Notification", "dump FriendName");
@@ -71,7 +71,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void M2_FailedFriendsDownloadShowsNoTabsAndRetries()
+    public void FailedFriendsDownloadShowsNoTabsAndRetries()
     {
         Driver.Start();
         Application.systemLanguage = SystemLanguage.Russian; // the server holds no Friends_rus.txt
@@ -83,7 +83,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void M3_DeleteALevelFromItsTabThroughTheConfirmDialog()
+    public void DeleteALevelFromItsTabThroughTheConfirmDialog()
     {
         Driver.Start();
         SaveLevels(8);
@@ -103,7 +103,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void M4_LoadingScreenProgress()
+    public void LoadingScreenProgress()
     {
         Driver.Start();
         string output = Driver.Run("frames 1", "click EditorButton", "dump LoadingMenu", "frames 2", "dump LoadingSlider",
@@ -115,7 +115,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void M5_EscapeHidesOrTogglesWindows()
+    public void EscapeHidesOrTogglesWindows()
     {
         Driver.Start();
         GameObject dialog = new GameObject("Dialog");
@@ -130,7 +130,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void M6_ScreenshotOnRightClick()
+    public void ScreenshotOnRightClick()
     {
         Driver.Start();
         string previous = Directory.GetCurrentDirectory();

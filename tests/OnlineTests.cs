@@ -3,7 +3,7 @@ using System.Linq;
 using MySql.Data.MySqlClient;
 using Xunit;
 
-// Online jobs O1-O5 through the Menu scene's object Online (WorkFTP, DatabaseController, FTPController).
+// Online jobs through the Menu scene's object Online (WorkFTP, DatabaseController, FTPController).
 public class OnlineTests
 {
     public const string FtpRoot = "/var/tmp/levels-ftp/";
@@ -41,7 +41,7 @@ public class OnlineTests
     }
 
     [Fact]
-    public void O1_RegisterLoginUserNameRenameAndUserExists()
+    public void RegisterLoginUserNameRenameAndUserExists()
     {
         string output = Menu("call Online GetUserName", "call Online RenameUser alicia", "call Online UserExists alicia",
             "call Online UserExists alice", "call Online Login alicia secret", "call Online GetUserID");
@@ -49,7 +49,7 @@ public class OnlineTests
     }
 
     [Fact]
-    public void O2_UploadWritesTheDatabaseRowAndTheFtpFile()
+    public void UploadWritesTheDatabaseRowAndTheFtpFile()
     {
         string output = Menu("type FileName online_level", "click Upload", "call Online GetLevelList 10 1");
         Assert.Contains("name=online_level author=alice rating=0 path=1_online_level.txt cnt_score=0 level_id=1 level_creator_id=1", output);
@@ -58,7 +58,7 @@ public class OnlineTests
     }
 
     [Fact]
-    public void O3_LoadDownloadsALevelByNameIntoTheDataFolder()
+    public void LoadDownloadsALevelByNameIntoTheDataFolder()
     {
         Menu("type FileName online_level", "click Upload", "click Load");
         Assert.Equal(File.ReadAllBytes(Local), File.ReadAllBytes(Path.Combine(Driver.Data, "1_online_level.txt")));
@@ -66,14 +66,14 @@ public class OnlineTests
     }
 
     [Fact]
-    public void O4_ShowLocalAndServerLevelsPrintTheirNames()
+    public void ShowLocalAndServerLevelsPrintTheirNames()
     {
         string output = Menu("click ShowServer", "call Online UploadLevel online_level .txt", "click ShowServer", "click ShowLocal");
         Assert.Equal("True\nнет уровней\nНазвание уровня = online_level рейтинг = 0 путь = 1_online_level.txt кол-во оценок = 0\nLevel Name = online_level\n", output);
     }
 
     [Fact]
-    public void O5_RateOwnLevelCheckPagesLastPageAndDelete()
+    public void RateOwnLevelCheckPagesLastPageAndDelete()
     {
         string output = Menu("call Online UploadLevel first .txt", "call Online UploadLevel second .txt", "call Online IsMineLevel 1",
             "call Online RegistrationNewUser bob secret", "call Online IsMineLevel 1", "call Online SetScoreLevel 2 5", "call Online GetScoreLevel 2",
@@ -84,7 +84,7 @@ public class OnlineTests
     }
 
     [Fact]
-    public void O6_OnlineLevelsMenuPagesSharedLevelsWithNameAuthorAndRating()
+    public void OnlineLevelsMenuPagesSharedLevelsWithNameAuthorAndRating()
     {
         string output = Menu(Enumerable.Range(1, 8).Select(i => "call Online UploadLevel level" + i + " .txt").Concat(new[] {
             "call Online RegistrationNewUser bob secret", "call Online SetScoreLevel 8 4", "click OnlineLevelsButton", "frames 12",
@@ -98,7 +98,7 @@ public class OnlineTests
     }
 
     [Fact]
-    public void O1_RegisteringAnExistingUserAndLoggingInWithAWrongPasswordAreRefused()
+    public void RegisteringAnExistingUserAndLoggingInWithAWrongPasswordAreRefused()
     {
         string output = Menu("call Online RegistrationNewUser alice other", "call Online GetUserID", "call Online Login alice other",
             "call Online InLogin", "call Online GetUserName", "call Online RegistrationNewUser bob secret");
@@ -109,7 +109,7 @@ public class OnlineTests
     }
 
     [Fact]
-    public void O5_RatingsAreAveragedAndAChangedRatingReplacesTheOldOne()
+    public void RatingsAreAveragedAndAChangedRatingReplacesTheOldOne()
     {
         string output = Menu("call Online UploadLevel online_level .txt", "call Online RegistrationNewUser bob secret", "call Online SetScoreLevel 1 4",
             "call Online RegistrationNewUser carol secret", "call Online SetScoreLevel 1 2", "call Online GetLevelList 10 1",
@@ -120,7 +120,7 @@ public class OnlineTests
     }
 
     [Fact]
-    public void O2_UploadingAgainKeepsOneRowAndAnUnknownLevelHasNoPath()
+    public void UploadingAgainKeepsOneRowAndAnUnknownLevelHasNoPath()
     {
         string output = Menu("type FileName online_level", "click Upload", "click Upload", "call Online GetLevelList 10 1", "call Online GetLevelPath unknown");
         Assert.EndsWith("1 items\n\n", output);
